@@ -1,5 +1,5 @@
 using System.Collections;
-using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.EventBusController;
+using EventBusController = CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.EventBusController;
 using CoreScripts.DataManagement.GameUtilitiesManagement.ShopManagement;
 using CoreScripts.DataManagement.SaveLoadManagement.SaveSystem;
 using UnityEngine;

@@ -1,0 +1,7 @@
+namespace CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.EventBusController
+{
+    public interface ISubscriber
+    {
+        void ReceiveMessage(BaseEventBusMessage baseMessage);
+    }
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+
+namespace CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManagers
+{
+    /// <summary>
+    /// Creates scene objects, empty or from the prefabs under Resources/Prefabs by reference name.
+    /// </summary>
+    public static class AssetResourcesManager
+    {
+        private const string PrefabsFolder = "Prefabs/";
+
+        public static GameObject CreateEmptyGameObject(string objectName, Transform parent)
+        {
+            var gameObject = new GameObject(objectName);
+            gameObject.transform.SetParent(parent, false);
+            return gameObject;
+        }
+
+        public static GameObject AddChildFromReference(GameObject parent, string referenceName)
+        {
+            var prefab = Resources.Load<GameObject>(PrefabsFolder + referenceName);
+            var child = Object.Instantiate(prefab, parent.transform, false);
+            child.name = referenceName;
+            return child;
+        }
+    }
+}

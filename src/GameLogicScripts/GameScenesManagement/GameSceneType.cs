@@ -1,0 +1,7 @@
+namespace GameLogicScripts.GameScenesManagement
+{
+    public enum GameSceneType
+    {
+        GameLevel
+    }
+}

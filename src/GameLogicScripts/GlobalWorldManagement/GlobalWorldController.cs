@@ -1,0 +1,60 @@
+using CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManagers;
+using GameLogicScripts.GlobalWorldManagement.LevelManagement;
+using GameLogicScripts.GlobalWorldManagement.LocationManagement;
+using UnityEngine;
+
+namespace GameLogicScripts.GlobalWorldManagement
+{
+    /// <summary>
+    /// The game world across scenes: its locations, where the player is, and the level of the
+    /// location that is loaded.
+    /// </summary>
+    public class GlobalWorldController : MonoBehaviour
+    {
+        public static GlobalWorldController Instance { get; private set; }
+
+        public GameLocationManager GameLocationManager { get; private set; }
+
+        public LevelManager LevelManager
+        {
+            get { return LevelManager.Instance; }
+        }
+
+        public void Initialize()
+        {
+            Instance = this;
+            GameLocationManager = new GameLocationManager();
+            GameLocationManager.Initialize(new JSONObject(ReferencesManager.Instance.GetReference(ReferencesNames.GameLocations)));
+        }
+
+        /// <summary>
+        /// Loads the scene of the location the player is in.
+        /// </summary>
+        public void LoadWorldState()
+        {
+            MainGameLogicManager.Instance.LoadNewScene(GetCurrentPlayerLocation().SceneName);
+        }
+
+        public GameLocation GetCurrentPlayerLocation()
+        {
+            return GameLocationManager.CurrentLocation;
+        }
+
+        public void OnLocalLevelLoaded()
+        {
+            LevelManager.OnLocationLoad();
+            Debug.Log("Level of location '" + GetCurrentPlayerLocation().Name + "' loaded");
+        }
+
+        public void OnLocalLevelUnload()
+        {
+            LevelManager.OnLocationUnload();
+            Debug.Log("Level of location '" + GetCurrentPlayerLocation().Name + "' unloaded");
+        }
+
+        public void ManualUpdate(float deltaTime)
+        {
+            LevelManager.ManualUpdate(deltaTime);
+        }
+    }
+}

@@ -1,0 +1,111 @@
+// Stand-in for the NGUI user-interface library: widgets keep what is set, UIRoot computes its
+// pixel size adjustment, UIEventListener keeps the callbacks a tap would invoke. Nothing is drawn.
+using UnityEngine;
+
+public class UIWidget : MonoBehaviour
+{
+    [SerializeField] protected Color mColor = Color.white;
+    [SerializeField] protected int mDepth;
+
+    public Color color
+    {
+        get { return mColor; }
+        set { mColor = value; }
+    }
+
+    public float alpha
+    {
+        get { return mColor.a; }
+        set { mColor.a = value; }
+    }
+
+    public int depth
+    {
+        get { return mDepth; }
+        set { mDepth = value; }
+    }
+}
+
+public class UILabel : UIWidget
+{
+    [SerializeField] private string mText = "";
+
+    public string text
+    {
+        get { return mText; }
+        set { mText = value ?? ""; }
+    }
+}
+
+public class UISprite : UIWidget
+{
+    [SerializeField] private string mSpriteName = "";
+    [SerializeField] private float mFillAmount = 1f;
+
+    public string spriteName
+    {
+        get { return mSpriteName; }
+        set { mSpriteName = value; }
+    }
+
+    public float fillAmount
+    {
+        get { return mFillAmount; }
+        set { mFillAmount = Mathf.Clamp01(value); }
+    }
+}
+
+public class UIScrollView : MonoBehaviour
+{
+}
+
+/// <summary>
+/// Keeps the UI at a fixed height (Constrained) or at the screen height within limits (Flexible),
+/// and turns a screen height into the size of one pixel in UI units.
+/// </summary>
+public class UIRoot : MonoBehaviour
+{
+    public enum Scaling
+    {
+        Flexible,
+        Constrained,
+        ConstrainedOnMobiles
+    }
+
+    public Scaling scalingStyle = Scaling.Constrained;
+    public int manualHeight = 1080;
+    public int minimumHeight = 320;
+    public int maximumHeight = 1536;
+
+    public float GetPixelSizeAdjustment(int height)
+    {
+        height = Mathf.Max(2, height);
+        if (scalingStyle == Scaling.Flexible)
+        {
+            return (float)Mathf.Clamp(height, minimumHeight, maximumHeight) / height;
+        }
+
+        return (float)manualHeight / height;
+    }
+}
+
+/// <summary>
+/// Holds the callbacks of a widget; a tap is simulated by invoking them with the widget's object.
+/// </summary>
+public class UIEventListener : MonoBehaviour
+{
+    public delegate void VoidDelegate(GameObject go);
+
+    public VoidDelegate onClick;
+
+    public static UIEventListener Get(GameObject go)
+    {
+        UIEventListener listener = go.GetComponent<UIEventListener>();
+        if (listener == null)
+        {
+            listener = go.AddComponent<UIEventListener>();
+        }
+
+        return listener;
+    }
+}
