@@ -7,27 +7,14 @@ namespace UnityEngine
     {
         internal const string NoVmMessage = "AndroidJavaClass: no Java VM, this is not an Android player";
 
-        public AndroidJavaObject(string className, params object[] args)
-        {
-            throw new Exception(NoVmMessage);
-        }
-
         protected AndroidJavaObject()
         {
             throw new Exception(NoVmMessage);
         }
 
-        public T Get<T>(string fieldName) => throw new Exception(NoVmMessage);
-
         public T GetStatic<T>(string fieldName) => throw new Exception(NoVmMessage);
 
         public T Call<T>(string methodName, params object[] args) => throw new Exception(NoVmMessage);
-
-        public void Call(string methodName, params object[] args) => throw new Exception(NoVmMessage);
-
-        public T CallStatic<T>(string methodName, params object[] args) => throw new Exception(NoVmMessage);
-
-        public void CallStatic(string methodName, params object[] args) => throw new Exception(NoVmMessage);
 
         public void Dispose()
         {

@@ -10,18 +10,9 @@ namespace UnityEngine
     public enum LogType
     {
         Error = 0,
-        Assert = 1,
         Warning = 2,
         Log = 3,
         Exception = 4,
-    }
-
-    public enum RuntimePlatform
-    {
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13,
     }
 
     public static class Application
@@ -43,20 +34,6 @@ namespace UnityEngine
                 return path;
             }
         }
-
-        public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
-
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-
-        public static bool isPlaying => true;
-
-        public static bool isMobilePlatform => false;
-
-        public static string version => "1.0";
-
-        public static int targetFrameRate { get; set; } = -1;
-
-        public static void Quit() => Debug.Log("Application.Quit called");
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
@@ -81,36 +58,13 @@ namespace UnityEngine
         private static readonly object _lock = new object();
 
         public static void Log(object message) => Write(LogType.Log, message, "");
-        public static void Log(object message, Object context) => Write(LogType.Log, message, "");
         public static void LogWarning(object message) => Write(LogType.Warning, message, "");
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message, "");
         public static void LogError(object message) => Write(LogType.Error, message, "");
         public static void LogError(object message, Object context) => Write(LogType.Error, message, "");
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args), "");
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args), "");
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args), "");
-
-        public static void LogException(Exception exception) => LogException(exception, null);
 
         public static void LogException(Exception exception, Object context)
         {
             Write(LogType.Exception, exception.GetType().FullName + ": " + exception.Message, exception.StackTrace ?? "");
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end)
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true)
-        {
         }
 
         private static void Write(LogType type, object message, string stackTrace)
@@ -193,14 +147,6 @@ namespace UnityEngine
             File.WriteAllText(FilePath, JsonSerializer.Serialize(output, new JsonSerializerOptions { WriteIndented = true }));
         }
 
-        private static T Get<T>(string key, T defaultValue)
-        {
-            lock (_lock)
-            {
-                return Values.TryGetValue(key, out object v) && v is T t ? t : defaultValue;
-            }
-        }
-
         private static void Set(string key, object value)
         {
             lock (_lock)
@@ -218,12 +164,7 @@ namespace UnityEngine
             }
         }
 
-        public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
         public static void SetInt(string key, int value) => Set(key, value);
-        public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue);
-        public static void SetFloat(string key, float value) => Set(key, value);
-        public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
-        public static void SetString(string key, string value) => Set(key, value ?? "");
 
         public static void DeleteKey(string key)
         {
@@ -233,23 +174,6 @@ namespace UnityEngine
                 {
                     Write();
                 }
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            lock (_lock)
-            {
-                Values.Clear();
-                Write();
-            }
-        }
-
-        public static void Save()
-        {
-            lock (_lock)
-            {
-                Write();
             }
         }
     }
@@ -262,23 +186,5 @@ namespace UnityEngine
         public static int width => _width;
 
         public static int height => _height;
-
-        public static float dpi => 160f;
-
-        public static bool fullScreen { get; set; } = true;
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            _width = width;
-            _height = height;
-            fullScreen = fullscreen;
-        }
-
-        internal static void ResetScreen()
-        {
-            _width = 1920;
-            _height = 1080;
-            fullScreen = true;
-        }
     }
 }

@@ -29,35 +29,10 @@ namespace UnityEngine
             }
         }
 
-        public string tag
-        {
-            get => _gameObject.tag;
-            set => _gameObject.tag = value;
-        }
-
-        public bool CompareTag(string tag) => _gameObject.CompareTag(tag);
-
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
-        public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
-        public Component[] GetComponents(Type type) => _gameObject.GetComponents(type);
-        public bool TryGetComponent<T>(out T component) => _gameObject.TryGetComponent(out component);
-        public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => _gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => _gameObject.GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => _gameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>(false);
-        public T GetComponentInParent<T>(bool includeInactive) => _gameObject.GetComponentInParent<T>(includeInactive);
 
         // Engine hooks for built-in components.
-        internal virtual void OnAttachedInternal()
-        {
-        }
-
-        internal virtual void OnDestroyedInternal()
-        {
-        }
-
         internal virtual void OnClonedInternal()
         {
         }
@@ -99,17 +74,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => CoroutineScheduler.Start(this, routine);
 
         public void StopCoroutine(Coroutine routine) => CoroutineScheduler.Stop(routine);
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in _coroutines.ToArray())
-            {
-                if (ReferenceEquals(co.Routine, routine))
-                {
-                    CoroutineScheduler.Stop(co);
-                }
-            }
-        }
 
         public void StopAllCoroutines()
         {

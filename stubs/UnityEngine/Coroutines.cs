@@ -15,11 +15,9 @@ namespace UnityEngine
         {
             NextFrame,
             Seconds,
-            Realtime,
             EndOfFrame,
             Coroutine,
             Async,
-            Custom,
         }
 
         internal readonly MonoBehaviour Owner;
@@ -51,72 +49,6 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction
     {
-    }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current => null;
-
-        public bool MoveNext() => keepWaiting;
-
-        public virtual void Reset()
-        {
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting => !_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting => _predicate();
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private double _waitUntil = -1;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-        }
-
-        public float waitTime { get; set; }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (_waitUntil < 0)
-                {
-                    _waitUntil = Time.realtimeSinceStartupAsDouble + waitTime;
-                }
-                if (Time.realtimeSinceStartupAsDouble < _waitUntil - 1e-6)
-                {
-                    return true;
-                }
-                _waitUntil = -1;
-                return false;
-            }
-        }
     }
 
     internal static class CoroutineScheduler
@@ -217,10 +149,6 @@ namespace UnityEngine
                     co.Kind = Coroutine.WaitKind.Seconds;
                     co.ResumeTime = Time.timeAsDouble + w.Seconds;
                     return false;
-                case WaitForSecondsRealtime r:
-                    co.Kind = Coroutine.WaitKind.Realtime;
-                    co.ResumeTime = Time.realtimeSinceStartupAsDouble + r.waitTime;
-                    return false;
                 case WaitForEndOfFrame _:
                     co.Kind = Coroutine.WaitKind.EndOfFrame;
                     return false;
@@ -230,9 +158,6 @@ namespace UnityEngine
                     return other.IsDone;
                 case AsyncOperation _:
                     co.Kind = Coroutine.WaitKind.Async;
-                    return false;
-                case CustomYieldInstruction _:
-                    co.Kind = Coroutine.WaitKind.Custom;
                     return false;
                 case IEnumerator nested:
                     Coroutine child = new Coroutine(co.Owner, nested);
@@ -263,23 +188,10 @@ namespace UnityEngine
                     return Time.frameCount > co.YieldFrame;
                 case Coroutine.WaitKind.Seconds:
                     return Time.frameCount > co.YieldFrame && Time.timeAsDouble >= co.ResumeTime - 1e-6;
-                case Coroutine.WaitKind.Realtime:
-                    return Time.frameCount > co.YieldFrame && Time.realtimeSinceStartupAsDouble >= co.ResumeTime - 1e-6;
                 case Coroutine.WaitKind.Coroutine:
                     return co.Awaited.IsDone;
                 case Coroutine.WaitKind.Async:
                     return ((AsyncOperation)co.WaitObject).isDone;
-                case Coroutine.WaitKind.Custom:
-                    try
-                    {
-                        return !((CustomYieldInstruction)co.WaitObject).keepWaiting;
-                    }
-                    catch (Exception e)
-                    {
-                        Finish(co);
-                        Engine.ReportException(e, co.Owner);
-                        return false;
-                    }
                 default:
                     return false;
             }

@@ -42,7 +42,6 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
         private static readonly List<PendingDestroy> _pendingDestroys = new List<PendingDestroy>();
         private static readonly List<SceneData> _loadedScenes = new List<SceneData>();
-        private static readonly Dictionary<string, int> _buildIndices = new Dictionary<string, int>();
         internal static readonly List<SceneLoadRequest> PendingSceneLoads = new List<SceneLoadRequest>();
         private static SceneData _dontDestroyScene;
         private static int _loopThreadId = -1;
@@ -69,13 +68,12 @@ namespace UnityEngine
             CoroutineScheduler.Clear();
             _pendingDestroys.Clear();
             PendingSceneLoads.Clear();
-            Camera.ClearRegistry();
             ResetScenes();
+            SceneManager.ClearHandlers();
             Time.ResetTime();
             Context.Clear();
             PlayerPrefs.DropCache();
             Resources.ClearCache();
-            Screen.ResetScreen();
             lock (Exceptions)
             {
                 Exceptions.Clear();
@@ -213,7 +211,7 @@ namespace UnityEngine
 
         private static void LoadScene(SceneLoadRequest request)
         {
-            SceneData scene = new SceneData(request.SceneName, BuildIndexFor(request.SceneName));
+            SceneData scene = new SceneData(request.SceneName);
             if (request.Mode == LoadSceneMode.Single)
             {
                 List<SceneData> old = new List<SceneData>(_loadedScenes);
@@ -223,15 +221,10 @@ namespace UnityEngine
                     {
                         DestroyGameObjectNow(root);
                     }
-                    s.IsLoaded = false;
                 }
                 _loadedScenes.Clear();
                 _loadedScenes.Add(scene);
                 ActiveSceneData = scene;
-                foreach (SceneData s in old)
-                {
-                    SceneManager.RaiseSceneUnloaded(new Scene(s));
-                }
             }
             else
             {
@@ -246,20 +239,9 @@ namespace UnityEngine
         private static void ResetScenes()
         {
             _loadedScenes.Clear();
-            _buildIndices.Clear();
-            ActiveSceneData = new SceneData("Main", BuildIndexFor("Main"));
+            ActiveSceneData = new SceneData("Main");
             _loadedScenes.Add(ActiveSceneData);
-            _dontDestroyScene = new SceneData("DontDestroyOnLoad", -1);
-        }
-
-        private static int BuildIndexFor(string sceneName)
-        {
-            if (!_buildIndices.TryGetValue(sceneName, out int index))
-            {
-                index = _buildIndices.Count;
-                _buildIndices[sceneName] = index;
-            }
-            return index;
+            _dontDestroyScene = new SceneData("DontDestroyOnLoad");
         }
 
         internal static void AddRoot(GameObject go, SceneData scene)
@@ -347,54 +329,6 @@ namespace UnityEngine
             return false;
         }
 
-        internal static GameObject FindGameObject(string name)
-        {
-            if (string.IsNullOrEmpty(name))
-            {
-                return null;
-            }
-            bool rooted = name.StartsWith("/");
-            string[] parts = name.Trim('/').Split('/');
-            foreach (GameObject root in AllRoots())
-            {
-                GameObject found = FindByPath(root, parts, rooted);
-                if (found is not null)
-                {
-                    return found;
-                }
-            }
-            return null;
-        }
-
-        private static GameObject FindByPath(GameObject go, string[] parts, bool rootOnly)
-        {
-            if (!go._activeSelf || go._isDestroyed)
-            {
-                return null;
-            }
-            if (go.name == parts[0])
-            {
-                Transform t = parts.Length == 1 ? go.transform : go.transform.Find(string.Join("/", parts, 1, parts.Length - 1));
-                if (t is not null && t.gameObject.activeInHierarchy)
-                {
-                    return t.gameObject;
-                }
-            }
-            if (rootOnly)
-            {
-                return null;
-            }
-            foreach (Transform child in go.transform._children)
-            {
-                GameObject found = FindByPath(child._gameObject, parts, false);
-                if (found is not null)
-                {
-                    return found;
-                }
-            }
-            return null;
-        }
-
         // ---- lifecycle ----
 
         internal static Messages GetMessages(Type type)
@@ -422,7 +356,7 @@ namespace UnityEngine
         private static MethodInfo FindMessage(Type type, string name)
         {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(Object); t = t.BaseType)
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Object); t = t.BaseType)
             {
                 MethodInfo m = t.GetMethod(name, flags, null, Type.EmptyTypes, null);
                 if (m != null && !m.IsGenericMethodDefinition)
@@ -453,19 +387,6 @@ namespace UnityEngine
                 Exceptions.Add(e);
             }
             Debug.LogException(e, context);
-        }
-
-        internal static void SendScriptableObjectCreated(ScriptableObject so)
-        {
-            Messages m = GetMessages(so.GetType());
-            if (m.Awake != null)
-            {
-                Invoke(so, m.Awake);
-            }
-            if (m.OnEnable != null)
-            {
-                Invoke(so, m.OnEnable);
-            }
         }
 
         // Brings a behaviour's Awake/OnEnable/OnDisable state in line with its object's activation and enabled flag.
@@ -633,7 +554,6 @@ namespace UnityEngine
                         }
                     }
                     c._isDestroyed = true;
-                    c.OnDestroyedInternal();
                 }
                 g._isDestroyed = true;
             }
@@ -665,7 +585,6 @@ namespace UnityEngine
             }
             c._gameObject?._components.Remove(c);
             c._isDestroyed = true;
-            c.OnDestroyedInternal();
         }
     }
 

@@ -14,27 +14,10 @@ namespace UnityEngine
         private Transform _transform;
         private string _tag = "Untagged";
 
-        public GameObject()
-            : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             Init(name);
             Engine.AddRoot(this, Engine.ActiveSceneData);
-        }
-
-        public GameObject(string name, params Type[] components)
-            : this(name)
-        {
-            if (components != null)
-            {
-                foreach (Type t in components)
-                {
-                    AddComponent(t);
-                }
-            }
         }
 
         private GameObject(string name, bool isAsset, bool detached)
@@ -64,8 +47,6 @@ namespace UnityEngine
             get => _tag;
             set => _tag = value ?? "Untagged";
         }
-
-        public bool CompareTag(string tag) => _tag == tag;
 
         public bool activeSelf => _activeSelf;
 
@@ -114,7 +95,6 @@ namespace UnityEngine
         {
             c._gameObject = this;
             _components.Add(c);
-            c.OnAttachedInternal();
         }
 
         // Adds a component without lifecycle calls and without RequireComponent handling.
@@ -129,7 +109,7 @@ namespace UnityEngine
         {
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type required in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                foreach (Type required in new[] { req.m_Type0 })
                 {
                     if (required != null && !required.IsAbstract && typeof(Component).IsAssignableFrom(required)
                         && required != typeof(Transform) && GetComponent(required) is null)
@@ -152,11 +132,6 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(componentType))
             {
                 Debug.LogError("Can't add component 'Transform' to " + name + " because it already has one.");
-                return null;
-            }
-            if (componentType.IsDefined(typeof(DisallowMultipleComponent), true) && GetComponent(componentType) is not null)
-            {
-                Debug.LogError("Can't add component '" + componentType.Name + "' to " + name + " because such a component is already added.");
                 return null;
             }
             AddRequiredComponents(componentType);
@@ -190,38 +165,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public T[] GetComponents<T>()
-        {
-            List<T> result = new List<T>();
-            foreach (Component c in _components)
-            {
-                if (c is T t)
-                {
-                    result.Add(t);
-                }
-            }
-            return result.ToArray();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> result = new List<Component>();
-            foreach (Component c in _components)
-            {
-                if (type.IsInstanceOfType(c))
-                {
-                    result.Add(c);
-                }
-            }
-            return result.ToArray();
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component is not null;
         }
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
@@ -259,8 +202,6 @@ namespace UnityEngine
             return default;
         }
 
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             List<T> result = new List<T>();
@@ -289,29 +230,5 @@ namespace UnityEngine
                 CollectInChildren(child._gameObject, includeInactive, result);
             }
         }
-
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
-
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            for (Transform t = _transform; t is not null; t = t._parent)
-            {
-                GameObject go = t._gameObject;
-                if (!includeInactive && !go.ActiveChain)
-                {
-                    continue;
-                }
-                foreach (Component c in go._components)
-                {
-                    if (c is T found)
-                    {
-                        return found;
-                    }
-                }
-            }
-            return default;
-        }
-
-        public static GameObject Find(string name) => Engine.FindGameObject(name);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's API: UnityEngine.Object (fake null, Destroy, Instantiate, Find*) and ScriptableObject.
+// Stand-in for Unity's API: UnityEngine.Object (fake null, Destroy, Instantiate, Find*).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,8 +26,6 @@ namespace UnityEngine
             set => _name = value;
         }
 
-        public int GetInstanceID() => _instanceId;
-
         public override string ToString() => name;
 
         public override int GetHashCode() => _instanceId;
@@ -54,8 +52,6 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public static implicit operator bool(Object o) => o is not null && !o._isDestroyed;
-
         // Copy used by Instantiate for objects that are neither GameObjects nor Components.
         internal virtual Object CloneAsset()
         {
@@ -68,35 +64,11 @@ namespace UnityEngine
 
         public static void Destroy(Object obj, float t = 0f) => Engine.ScheduleDestroy(obj, t);
 
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-
         public static void DontDestroyOnLoad(Object target) => Engine.MarkDontDestroyOnLoad(target);
-
-        public static Object Instantiate(Object original) => ObjectCloner.Clone(original, null, false, false, default, default);
-
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)ObjectCloner.Clone(original, null, false, false, default, default);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)ObjectCloner.Clone(original, parent, false, false, default, default);
-        }
 
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {
             return (T)ObjectCloner.Clone(original, parent, worldPositionStays, false, default, default);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)ObjectCloner.Clone(original, null, false, true, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)ObjectCloner.Clone(original, parent, false, true, position, rotation);
         }
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectOfType<T>(false);
@@ -112,18 +84,6 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
         {
             return Engine.FindObjects<T>(includeInactive, false).ToArray();
-        }
-    }
-
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
-            Engine.SendScriptableObjectCreated(so);
-            return so;
         }
     }
 
@@ -328,7 +288,7 @@ namespace UnityEngine
         private static bool IsEngineBase(Type t)
         {
             return t == typeof(object) || t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour)
-                || t == typeof(MonoBehaviour) || t == typeof(ScriptableObject);
+                || t == typeof(MonoBehaviour);
         }
 
         private static bool IsSerializableType(Type t)

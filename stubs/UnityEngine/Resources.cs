@@ -24,49 +24,16 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         private readonly string _text;
-        private readonly byte[] _bytes;
-
-        public TextAsset()
-            : this("")
-        {
-        }
-
-        public TextAsset(string text)
-        {
-            _text = text ?? "";
-            _bytes = Encoding.UTF8.GetBytes(_text);
-        }
 
         internal TextAsset(byte[] bytes, string assetName)
         {
-            _bytes = bytes;
             _text = new UTF8Encoding(false).GetString(bytes).TrimStart('\uFEFF');
             name = assetName;
         }
 
         public string text => _text;
 
-        public byte[] bytes => _bytes;
-
         public override string ToString() => _text;
-    }
-
-    public class Shader : Object
-    {
-        private static readonly Dictionary<string, Shader> _shaders = new Dictionary<string, Shader>();
-
-        public static Shader Find(string name)
-        {
-            lock (_shaders)
-            {
-                if (!_shaders.TryGetValue(name, out Shader shader))
-                {
-                    shader = new Shader { name = name };
-                    _shaders[name] = shader;
-                }
-                return shader;
-            }
-        }
     }
 
     public class Material : Object
@@ -77,25 +44,14 @@ namespace UnityEngine
         {
         }
 
-        public Material(Shader shader)
-        {
-            this.shader = shader;
-        }
-
         public Material(Material source)
         {
-            shader = source.shader;
-            renderQueue = source.renderQueue;
             name = source.name;
             foreach (KeyValuePair<string, object> pair in source._properties)
             {
                 _properties[pair.Key] = pair.Value;
             }
         }
-
-        public Shader shader { get; set; }
-
-        public int renderQueue { get; set; } = 2000;
 
         public Color color
         {
@@ -109,23 +65,9 @@ namespace UnityEngine
             set => SetTexture("_MainTex", value);
         }
 
-        public bool HasProperty(string name) => _properties.ContainsKey(name);
-
         public void SetFloat(string name, float value) => _properties[name] = value;
 
-        public float GetFloat(string name) => _properties.TryGetValue(name, out object v) && v is float f ? f : 0f;
-
-        public void SetInt(string name, int value) => _properties[name] = (float)value;
-
-        public int GetInt(string name) => (int)GetFloat(name);
-
         public void SetColor(string name, Color value) => _properties[name] = value;
-
-        public Color GetColor(string name) => _properties.TryGetValue(name, out object v) && v is Color c ? c : default;
-
-        public void SetVector(string name, Vector4 value) => _properties[name] = value;
-
-        public Vector4 GetVector(string name) => _properties.TryGetValue(name, out object v) && v is Vector4 c ? c : default;
 
         public void SetTexture(string name, Texture value) => _properties[name] = value;
 
@@ -139,75 +81,6 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public virtual int width { get; set; }
-
-        public virtual int height { get; set; }
-    }
-
-    public class Texture2D : Texture
-    {
-        internal Texture2D()
-        {
-        }
-
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
-    }
-
-    public class Sprite : Object
-    {
-        internal Sprite()
-        {
-        }
-    }
-
-    public class AudioClip : Object
-    {
-        internal AudioClip()
-        {
-        }
-    }
-
-    public class Mesh : Object
-    {
-        public Vector3[] vertices { get; set; } = new Vector3[0];
-
-        public int[] triangles { get; set; } = new int[0];
-
-        public Vector2[] uv { get; set; } = new Vector2[0];
-
-        public Bounds bounds { get; set; }
-
-        public void RecalculateBounds()
-        {
-            if (vertices == null || vertices.Length == 0)
-            {
-                bounds = default;
-                return;
-            }
-            Bounds b = new Bounds(vertices[0], Vector3.zero);
-            foreach (Vector3 v in vertices)
-            {
-                b.Encapsulate(v);
-            }
-            bounds = b;
-        }
-
-        public void RecalculateNormals()
-        {
-        }
-
-        internal override Object CloneAsset()
-        {
-            Mesh copy = (Mesh)base.CloneAsset();
-            copy.vertices = (Vector3[])vertices?.Clone();
-            copy.triangles = (int[])triangles?.Clone();
-            copy.uv = (Vector2[])uv?.Clone();
-            return copy;
-        }
     }
 
     public static class Resources
@@ -231,8 +104,6 @@ namespace UnityEngine
         }
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-
-        public static Object Load(string path) => Load(path, typeof(Object));
 
         public static Object Load(string path, Type systemTypeInstance)
         {
@@ -271,8 +142,6 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
             path = Normalize(path);
@@ -308,8 +177,6 @@ namespace UnityEngine
             }
             return result.ToArray();
         }
-
-        public static AsyncOperation UnloadUnusedAssets() => AsyncOperation.CreateDone();
 
         private static string Normalize(string path) => (path ?? "").Replace('\\', '/').Trim('/');
 
@@ -360,10 +227,6 @@ namespace UnityEngine
         internal static Object CreatePlaceholder(Type t, string path)
         {
             Object asset = t == typeof(Material) ? new Material()
-                : t == typeof(Texture) || t == typeof(Texture2D) ? new Texture2D()
-                : t == typeof(Sprite) ? new Sprite()
-                : t == typeof(AudioClip) ? new AudioClip()
-                : t == typeof(Mesh) ? new Mesh()
                 : (Object)null;
             if (asset is null)
             {
@@ -674,22 +537,12 @@ namespace UnityEngine
                 float[] f = Floats(v, ctx, what);
                 return new Vector4(At(f, 0, 0f), At(f, 1, 0f), At(f, 2, 0f), At(f, 3, 0f));
             }
-            if (t == typeof(Vector2Int) && v.ValueKind == JsonValueKind.Array)
-            {
-                float[] f = Floats(v, ctx, what);
-                return new Vector2Int((int)At(f, 0, 0f), (int)At(f, 1, 0f));
-            }
-            if (t == typeof(Vector3Int) && v.ValueKind == JsonValueKind.Array)
-            {
-                float[] f = Floats(v, ctx, what);
-                return new Vector3Int((int)At(f, 0, 0f), (int)At(f, 1, 0f), (int)At(f, 2, 0f));
-            }
             if (t == typeof(Quaternion) && v.ValueKind == JsonValueKind.Array)
             {
                 float[] f = Floats(v, ctx, what);
                 return f.Length == 4 ? new Quaternion(f[0], f[1], f[2], f[3]) : Quaternion.Euler(At(f, 0, 0f), At(f, 1, 0f), At(f, 2, 0f));
             }
-            if ((t == typeof(Color) || t == typeof(Color32)) && (v.ValueKind == JsonValueKind.Array || v.ValueKind == JsonValueKind.String))
+            if (t == typeof(Color) && (v.ValueKind == JsonValueKind.Array || v.ValueKind == JsonValueKind.String))
             {
                 Color color;
                 if (v.ValueKind == JsonValueKind.String)
@@ -704,7 +557,7 @@ namespace UnityEngine
                     float[] f = Floats(v, ctx, what);
                     color = new Color(At(f, 0, 0f), At(f, 1, 0f), At(f, 2, 0f), At(f, 3, 1f));
                 }
-                return t == typeof(Color32) ? (object)(Color32)color : color;
+                return color;
             }
             if (typeof(Object).IsAssignableFrom(t) || (t.IsInterface && v.ValueKind == JsonValueKind.Object))
             {

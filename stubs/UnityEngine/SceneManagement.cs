@@ -5,10 +5,6 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-
-    public delegate void UnityAction<T0>(T0 arg0);
-
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 }
 
@@ -18,15 +14,12 @@ namespace UnityEngine
     {
         private static int _nextHandle;
         internal readonly string Name;
-        internal readonly int BuildIndex;
         internal readonly int Handle;
         internal readonly List<GameObject> Roots = new List<GameObject>();
-        internal bool IsLoaded = true;
 
-        internal SceneData(string name, int buildIndex)
+        internal SceneData(string name)
         {
             Name = name;
-            BuildIndex = buildIndex;
             Handle = ++_nextHandle;
         }
     }
@@ -40,7 +33,6 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        private Action<AsyncOperation> _completed;
         private bool _isDone;
         private float _progress;
 
@@ -50,54 +42,12 @@ namespace UnityEngine
 
         public bool allowSceneActivation { get; set; } = true;
 
-        public int priority { get; set; }
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (_isDone)
-                {
-                    value?.Invoke(this);
-                }
-                else
-                {
-                    _completed += value;
-                }
-            }
-            remove => _completed -= value;
-        }
-
         internal void SetProgress(float value) => _progress = value;
 
         internal void Complete()
         {
             _isDone = true;
             _progress = 1f;
-            Action<AsyncOperation> handler = _completed;
-            _completed = null;
-            if (handler == null)
-            {
-                return;
-            }
-            foreach (Action<AsyncOperation> h in handler.GetInvocationList())
-            {
-                try
-                {
-                    h(this);
-                }
-                catch (Exception e)
-                {
-                    Engine.ReportException(e, null);
-                }
-            }
-        }
-
-        internal static AsyncOperation CreateDone()
-        {
-            AsyncOperation op = new AsyncOperation();
-            op.Complete();
-            return op;
         }
     }
 }
@@ -121,22 +71,6 @@ namespace UnityEngine.SceneManagement
 
         public string name => _data?.Name;
 
-        public int buildIndex => _data?.BuildIndex ?? -1;
-
-        public int handle => _data?.Handle ?? 0;
-
-        public bool isLoaded => _data != null && _data.IsLoaded;
-
-        public int rootCount => _data?.Roots.Count ?? 0;
-
-        public bool IsValid() => _data != null;
-
-        public GameObject[] GetRootGameObjects() => _data?.Roots.ToArray() ?? new GameObject[0];
-
-        public static bool operator ==(Scene a, Scene b) => a._data == b._data;
-
-        public static bool operator !=(Scene a, Scene b) => a._data != b._data;
-
         public bool Equals(Scene other) => _data == other._data;
 
         public override bool Equals(object other) => other is Scene s && Equals(s);
@@ -146,15 +80,13 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
+        /// <summary>
+        /// Raised when a loaded scene becomes active; whoever runs the game puts level content
+        /// into the scene here. Engine.Reset drops the handlers.
+        /// </summary>
         public static event Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
-        public static event Events.UnityAction<Scene> sceneUnloaded;
-
         public static Scene GetActiveScene() => new Scene(Engine.ActiveSceneData);
-
-        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadSceneAsync(sceneName, mode);
 
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
 
@@ -185,24 +117,6 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        internal static void RaiseSceneUnloaded(Scene scene)
-        {
-            Events.UnityAction<Scene> handler = sceneUnloaded;
-            if (handler == null)
-            {
-                return;
-            }
-            foreach (Events.UnityAction<Scene> h in handler.GetInvocationList())
-            {
-                try
-                {
-                    h(scene);
-                }
-                catch (Exception e)
-                {
-                    Engine.ReportException(e, null);
-                }
-            }
-        }
+        internal static void ClearHandlers() => sceneLoaded = null;
     }
 }

@@ -11,7 +11,7 @@ namespace UnityEngine
         Self = 1,
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform _parent;
         internal readonly List<Transform> _children = new List<Transform>();
@@ -97,43 +97,9 @@ namespace UnityEngine
             return DivideScale(Quaternion.Inverse(_localRotation) * (v - _localPosition), _localScale);
         }
 
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            Vector3 v = _localRotation * Vector3.Scale(_localScale, vector);
-            return _parent is null ? v : _parent.TransformVector(v);
-        }
-
-        public Vector3 InverseTransformVector(Vector3 vector)
-        {
-            Vector3 v = _parent is null ? vector : _parent.InverseTransformVector(vector);
-            return DivideScale(Quaternion.Inverse(_localRotation) * v, _localScale);
-        }
-
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
         internal static Vector3 DivideScale(Vector3 v, Vector3 scale)
         {
             return new Vector3(scale.x != 0f ? v.x / scale.x : 0f, scale.y != 0f ? v.y / scale.y : 0f, scale.z != 0f ? v.z / scale.z : 0f);
-        }
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self)
-            {
-                localRotation = _localRotation * q;
-            }
-            else
-            {
-                rotation = q * rotation;
-            }
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self)
-        {
-            Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
         }
 
         public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
@@ -149,55 +115,10 @@ namespace UnityEngine
             }
         }
 
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-        {
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-        }
-
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self)
-        {
-            Translate(new Vector3(x, y, z), relativeTo);
-        }
-
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-
-        public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
-
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 dir = worldPosition - position;
-            if (dir.sqrMagnitude > 1E-12f)
-            {
-                rotation = Quaternion.LookRotation(dir, worldUp);
-            }
-        }
-
         public Transform parent
         {
             get => _parent;
             set => SetParent(value, true);
-        }
-
-        public Transform root
-        {
-            get
-            {
-                Transform t = this;
-                while (t._parent is not null)
-                {
-                    t = t._parent;
-                }
-                return t;
-            }
         }
 
         public int childCount => _children.Count;
@@ -252,55 +173,6 @@ namespace UnityEngine
                 }
             }
             return false;
-        }
-
-        public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
-
-        private List<Transform> SiblingList(out List<GameObject> roots)
-        {
-            roots = null;
-            if (_parent is not null)
-            {
-                return _parent._children;
-            }
-            roots = _gameObject._scene?.Roots;
-            return null;
-        }
-
-        public int GetSiblingIndex()
-        {
-            List<Transform> siblings = SiblingList(out List<GameObject> roots);
-            if (siblings != null)
-            {
-                return siblings.IndexOf(this);
-            }
-            return roots != null ? roots.IndexOf(_gameObject) : 0;
-        }
-
-        public void SetSiblingIndex(int index)
-        {
-            List<Transform> siblings = SiblingList(out List<GameObject> roots);
-            if (siblings != null)
-            {
-                siblings.Remove(this);
-                siblings.Insert(Mathf.Clamp(index, 0, siblings.Count), this);
-            }
-            else if (roots != null && roots.Remove(_gameObject))
-            {
-                roots.Insert(Mathf.Clamp(index, 0, roots.Count), _gameObject);
-            }
-        }
-
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in _children.ToArray())
-            {
-                child.SetParent(null, true);
-            }
         }
 
         public void SetParent(Transform p) => SetParent(p, true);

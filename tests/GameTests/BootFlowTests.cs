@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using CoreScripts.DataManagement.SaveLoadManagement;
 using CoreScripts.DisplayManagement;
@@ -26,6 +27,8 @@ namespace GameTests
         [Fact]
         public void Boot_ShowsLoaderWithButtons_ThenContinuesIntoTheHomeLevelAfterThreeSeconds()
         {
+            var loadedScenes = new List<string>();
+            SceneManager.sceneLoaded += (scene, mode) => loadedScenes.Add(scene.name);
             Boot();
             Engine.Step();
 
@@ -37,7 +40,7 @@ namespace GameTests
 
             Engine.Run(1f);
             Assert.False(MainGameLogicManager.Instance.StopLoading());
-            Assert.Equal("HomeLevel", SceneManager.GetActiveScene().name);
+            Assert.Equal(new[] { "HomeLevel" }, loadedScenes);
             Assert.True(LevelManager.Instance.IsOnLocation());
             Assert.Equal("GamePlayScreen", DisplayManager.Instance.GetCurrentScreenView().name);
             Assert.Contains("Settings applied in game level", Log);
