@@ -5,7 +5,6 @@ using UnityEngine;
 public class UIWidget : MonoBehaviour
 {
     [SerializeField] protected Color mColor = Color.white;
-    [SerializeField] protected int mDepth;
 
     public Color color
     {
@@ -17,12 +16,6 @@ public class UIWidget : MonoBehaviour
     {
         get { return mColor.a; }
         set { mColor.a = value; }
-    }
-
-    public int depth
-    {
-        get { return mDepth; }
-        set { mDepth = value; }
     }
 }
 
@@ -39,14 +32,7 @@ public class UILabel : UIWidget
 
 public class UISprite : UIWidget
 {
-    [SerializeField] private string mSpriteName = "";
     [SerializeField] private float mFillAmount = 1f;
-
-    public string spriteName
-    {
-        get { return mSpriteName; }
-        set { mSpriteName = value; }
-    }
 
     public float fillAmount
     {
@@ -68,8 +54,7 @@ public class UIRoot : MonoBehaviour
     public enum Scaling
     {
         Flexible,
-        Constrained,
-        ConstrainedOnMobiles
+        Constrained
     }
 
     public Scaling scalingStyle = Scaling.Constrained;

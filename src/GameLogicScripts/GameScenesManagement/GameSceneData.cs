@@ -5,12 +5,10 @@ namespace GameLogicScripts.GameScenesManagement
     /// </summary>
     public class GameSceneData
     {
-        public string SceneName { get; private set; }
         public GameSceneType SceneType { get; private set; }
 
-        public GameSceneData(string sceneName, GameSceneType sceneType)
+        public GameSceneData(GameSceneType sceneType)
         {
-            SceneName = sceneName;
             SceneType = sceneType;
         }
     }

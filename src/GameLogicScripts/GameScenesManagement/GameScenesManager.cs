@@ -36,7 +36,7 @@ namespace GameLogicScripts.GameScenesManagement
             Debug.Log("Scene '" + sceneName + "' loaded");
             if (OnSceneLoadComplete != null)
             {
-                OnSceneLoadComplete(new GameSceneData(sceneName, sceneType));
+                OnSceneLoadComplete(new GameSceneData(sceneType));
             }
         }
     }
