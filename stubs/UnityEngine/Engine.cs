@@ -60,6 +60,7 @@ namespace UnityEngine
         public static void Reset()
         {
             InstallContext();
+            Context.Settle();
             foreach (GameObject root in AllRoots())
             {
                 DestroyGameObjectNow(root);
@@ -600,6 +601,12 @@ namespace UnityEngine
         }
 
         private readonly ConcurrentQueue<WorkItem> _queue = new ConcurrentQueue<WorkItem>();
+        private int _operations;
+
+        // BackgroundWorker and other async operations announce themselves here.
+        public override void OperationStarted() => Interlocked.Increment(ref _operations);
+
+        public override void OperationCompleted() => Interlocked.Decrement(ref _operations);
 
         public override void Post(SendOrPostCallback d, object state)
         {
@@ -649,6 +656,21 @@ namespace UnityEngine
                     item.Done?.Set();
                 }
             }
+        }
+
+        /// <summary>
+        /// Lets running async operations finish and runs their completions (at most ten seconds),
+        /// so no work of one run reaches the next.
+        /// </summary>
+        internal void Settle()
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(10);
+            do
+            {
+                Drain();
+                Thread.Sleep(Volatile.Read(ref _operations) > 0 ? 1 : 0);
+            }
+            while ((Volatile.Read(ref _operations) > 0 || !_queue.IsEmpty) && DateTime.UtcNow < deadline);
         }
 
         internal void Clear()

@@ -1,3 +1,4 @@
+using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.EventBusController;
 using CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManagers;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement;
 using GameLogicScripts.GlobalWorldManagement.LocationManagement;
@@ -40,14 +41,23 @@ namespace GameLogicScripts.GlobalWorldManagement
             return GameLocationManager.CurrentLocation;
         }
 
+        /// <summary>
+        /// Autosave runs while the player is in a level.
+        /// </summary>
         public void OnLocalLevelLoaded()
         {
             LevelManager.OnLocationLoad();
+            EventBus.Instance.Publish(Topic.SaveGame, new BaseEventBusMessage(Topic.SaveGame, "EnableAutoSave"));
             Debug.Log("Level of location '" + GetCurrentPlayerLocation().Name + "' loaded");
         }
 
+        /// <summary>
+        /// Autosave stops and the game is saved before the level's content goes.
+        /// </summary>
         public void OnLocalLevelUnload()
         {
+            EventBus.Instance.Publish(Topic.SaveGame, new BaseEventBusMessage(Topic.SaveGame, "DisableAutoSave"));
+            EventBus.Instance.Publish(Topic.SaveGame, new BaseEventBusMessage(Topic.SaveGame, "SaveGameSync"));
             LevelManager.OnLocationUnload();
             Debug.Log("Level of location '" + GetCurrentPlayerLocation().Name + "' unloaded");
         }
