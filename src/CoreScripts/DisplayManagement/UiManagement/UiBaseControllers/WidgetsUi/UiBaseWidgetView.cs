@@ -3,7 +3,8 @@ using UnityEngine;
 namespace CoreScripts.DisplayManagement.UiManagement.UiBaseControllers.WidgetsUi
 {
     /// <summary>
-    /// A part of a view (a tab, a list item) that its owner initialises.
+    /// A part of a view (a tab, a list item) that its owner initialises and refreshes; it hears
+    /// each time it is enabled.
     /// </summary>
     public class UiBaseWidgetView : MonoBehaviour
     {
@@ -12,7 +13,25 @@ namespace CoreScripts.DisplayManagement.UiManagement.UiBaseControllers.WidgetsUi
             OnInitialize();
         }
 
+        public void RefreshView()
+        {
+            OnRefreshView();
+        }
+
+        private void OnEnable()
+        {
+            OnWidgetEnable();
+        }
+
         protected virtual void OnInitialize()
+        {
+        }
+
+        protected virtual void OnWidgetEnable()
+        {
+        }
+
+        protected virtual void OnRefreshView()
         {
         }
     }
