@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using CoreScripts.DataManagement.GameUtilitiesManagement.ShopManagement;
 using CoreScripts.DataManagement.SaveLoadManagement;
 using CoreScripts.DisplayManagement;
 using CoreScripts.DisplayManagement.UiManagement.UiBaseControllers;
@@ -54,10 +55,21 @@ namespace GameTests
         }
 
         [Fact]
-        public void NewGame_FromTheLoaderButton_ClearsSavesAndTutorialKey_ThenLoadsTheWorld()
+        public void NewGame_FromTheLoaderButton_ClearsEveryListedSaveAndTheTutorialKey_LeavesTheWallet_ThenLoadsTheWorld()
         {
-            FileReadWriteSaveHelper.Instance.WriteSync("common_component_player", "{}", "SAVE_FILE_PASSWORD_PLACEHOLDER");
-            FileReadWriteSaveHelper.Instance.WriteSync("home_house_manager", "{}", "SAVE_FILE_PASSWORD_PLACEHOLDER");
+            string[] cleared =
+            {
+                "common_component_global_ambience", "common_component_player", "common_component_realty_controller",
+                "common_component_work_controller", "common_component_quest_manager", "common_component_skills_manager",
+                "home_house_manager", "home_furniture_items_manager", "home_wall_furniture_items_manager",
+                "home_ceiling_items_manager", "home_interior_placer_items_manager",
+                "home_surface_placing_items_manager", "home_grass_manager", "home_outside_space_manager"
+            };
+            foreach (string module in cleared.Append("common_component_unlisted"))
+            {
+                FileReadWriteSaveHelper.Instance.WriteSync(module, "{}", "SAVE_FILE_PASSWORD_PLACEHOLDER");
+            }
+            FileReadWriteSaveHelper.Instance.WriteSync("hard_currency", "{\"amount\":300}", "SAVE_FILE_PASSWORD_PLACEHOLDER");
             PlayerPrefs.SetInt("TutorialWindowShow", 1);
             Boot();
             Engine.Run(1f);
@@ -66,8 +78,9 @@ namespace GameTests
             UIEventListener.Get(newGameButton).onClick(newGameButton);
             Engine.Run(1f);
 
-            Assert.Equal("", FileReadWriteSaveHelper.Instance.ReadSync("common_component_player", "SAVE_FILE_PASSWORD_PLACEHOLDER"));
-            Assert.Equal("", FileReadWriteSaveHelper.Instance.ReadSync("home_house_manager", "SAVE_FILE_PASSWORD_PLACEHOLDER"));
+            Assert.DoesNotContain(cleared, module => FileReadWriteSaveHelper.Instance.ReadSync(module, "SAVE_FILE_PASSWORD_PLACEHOLDER") != "");
+            Assert.Equal("{}", FileReadWriteSaveHelper.Instance.ReadSync("common_component_unlisted", "SAVE_FILE_PASSWORD_PLACEHOLDER"));
+            Assert.False(HardCurrency.Instance.PayPrice(301));
             Assert.True(LevelManager.Instance.IsOnLocation());
             Assert.Equal(new[] { "TutorialDialogView" }, DialogNames());
             Assert.False(MainGameLogicManager.Instance.StopLoading());

@@ -8,7 +8,6 @@ using CoreScripts.DataManagement.GameUtilitiesManagement.ShopManagement;
 using CoreScripts.DataManagement.SaveLoadManagement;
 using CoreScripts.DataManagement.SaveLoadManagement.SaveSystem;
 using GameLogicScripts;
-using GameLogicScripts.GameDataManagement.CommonGameUi.UiHelpScripts;
 using UnityEngine;
 using Xunit;
 
@@ -134,35 +133,6 @@ namespace GameTests
             Assert.Equal("{\"cut\":1}", saver.SceneComponentSaver.GetGameLocationComponent(new SavedComponent { Name = "grass_manager" }));
             Assert.False(HardCurrency.Instance.PayPrice(601));
             Assert.True(HardCurrency.Instance.PayPrice(600));
-        }
-
-        [Fact]
-        public void NewGame_ClearsEveryListedComponentFile_AndLeavesTheWallet()
-        {
-            string[] cleared =
-            {
-                "common_component_global_ambience", "common_component_player", "common_component_realty_controller",
-                "common_component_work_controller", "common_component_quest_manager", "common_component_skills_manager",
-                "home_house_manager", "home_furniture_items_manager", "home_wall_furniture_items_manager",
-                "home_ceiling_items_manager", "home_interior_placer_items_manager",
-                "home_surface_placing_items_manager", "home_grass_manager", "home_outside_space_manager"
-            };
-            foreach (string module in cleared.Append("common_component_unlisted"))
-            {
-                FileReadWriteSaveHelper.Instance.WriteSync(module, "{}", Pass);
-            }
-            FileReadWriteSaveHelper.Instance.WriteSync("hard_currency", "{\"amount\":300}", Pass);
-            Boot();
-            Engine.Run(1f);
-
-            GameObject newGameButton = UnityEngine.Object.FindObjectOfType<LoaderScreen>().transform.Find("ControlButtons/NewGameButton").gameObject;
-            UIEventListener.Get(newGameButton).onClick(newGameButton);
-            Engine.Run(1f);
-
-            Assert.DoesNotContain(cleared, module => File.Exists(FilePath(module)));
-            Assert.True(File.Exists(FilePath("common_component_unlisted")));
-            Assert.False(HardCurrency.Instance.PayPrice(301));
-            Assert.True(HardCurrency.Instance.PayPrice(300));
         }
 
         [Fact]

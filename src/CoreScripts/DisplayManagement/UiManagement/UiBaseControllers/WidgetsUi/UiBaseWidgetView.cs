@@ -3,19 +3,14 @@ using UnityEngine;
 namespace CoreScripts.DisplayManagement.UiManagement.UiBaseControllers.WidgetsUi
 {
     /// <summary>
-    /// A part of a view (a tab, a list item) that its owner initialises and refreshes; it hears
-    /// each time it is enabled.
+    /// A part of a view (a tab, a list item) that its owner initialises; it hears each time it is
+    /// enabled. OnRefreshView is for the owner that refreshes its widgets.
     /// </summary>
     public class UiBaseWidgetView : MonoBehaviour
     {
         public void Initialize()
         {
             OnInitialize();
-        }
-
-        public void RefreshView()
-        {
-            OnRefreshView();
         }
 
         private void OnEnable()
