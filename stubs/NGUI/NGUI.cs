@@ -32,6 +32,8 @@ public class UILabel : UIWidget
 
 public class UISprite : UIWidget
 {
+    public string spriteName = "";
+
     [SerializeField] private float mFillAmount = 1f;
 
     public float fillAmount
@@ -43,6 +45,59 @@ public class UISprite : UIWidget
 
 public class UIScrollView : MonoBehaviour
 {
+}
+
+public class UIDragScrollView : MonoBehaviour
+{
+    public UIScrollView scrollView;
+}
+
+/// <summary>
+/// Lays its active children out in rows of maxPerLine cells (one row when 0), now on Reposition
+/// or on its next update after repositionNow is set.
+/// </summary>
+public class UIGrid : MonoBehaviour
+{
+    public float cellWidth = 200f;
+    public float cellHeight = 200f;
+    public int maxPerLine;
+    public bool repositionNow;
+
+    public void Reposition()
+    {
+        repositionNow = false;
+        int index = 0;
+        for (int i = 0; i < transform.childCount; i++)
+        {
+            Transform child = transform.GetChild(i);
+            if (child.gameObject.activeSelf)
+            {
+                int x = maxPerLine > 0 ? index % maxPerLine : index;
+                int y = maxPerLine > 0 ? index / maxPerLine : 0;
+                child.localPosition = new Vector3(x * cellWidth, -y * cellHeight, 0f);
+                index++;
+            }
+        }
+    }
+
+    private void Update()
+    {
+        if (repositionNow)
+        {
+            Reposition();
+        }
+    }
+}
+
+/// <summary>
+/// No language table is loaded, so a key reads as itself.
+/// </summary>
+public static class Localization
+{
+    public static string Get(string key)
+    {
+        return key;
+    }
 }
 
 /// <summary>

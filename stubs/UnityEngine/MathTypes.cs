@@ -515,6 +515,11 @@ namespace UnityEngine
             _direction = direction.normalized;
         }
 
+        public Vector3 origin => _origin;
+        public Vector3 direction => _direction;
+
+        public Vector3 GetPoint(float distance) => _origin + _direction * distance;
+
         public override string ToString() => "Origin: " + _origin + ", Dir: " + _direction;
     }
 

@@ -1,5 +1,6 @@
 using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.EventBusController;
 using CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManagers;
+using GameLogicScripts.GlobalWorldManagement.GlobalEntities;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement;
 using GameLogicScripts.GlobalWorldManagement.LocationManagement;
 using UnityEngine;
@@ -16,6 +17,8 @@ namespace GameLogicScripts.GlobalWorldManagement
 
         public GameLocationManager GameLocationManager { get; private set; }
 
+        public EntityManager EntityManager { get; private set; }
+
         public LevelManager LevelManager
         {
             get { return LevelManager.Instance; }
@@ -26,6 +29,8 @@ namespace GameLogicScripts.GlobalWorldManagement
             Instance = this;
             GameLocationManager = new GameLocationManager();
             GameLocationManager.Initialize(new JSONObject(ReferencesManager.Instance.GetReference(ReferencesNames.GameLocations)));
+            EntityManager = new EntityManager();
+            EntityManager.Initialize(this);
         }
 
         /// <summary>
@@ -64,6 +69,7 @@ namespace GameLogicScripts.GlobalWorldManagement
 
         public void ManualUpdate(float deltaTime)
         {
+            EntityManager.ManualUpdate(deltaTime);
             LevelManager.ManualUpdate(deltaTime);
         }
     }

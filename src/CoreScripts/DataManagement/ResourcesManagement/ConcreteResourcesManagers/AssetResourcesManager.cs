@@ -16,6 +16,15 @@ namespace CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManage
             return gameObject;
         }
 
+        /// <summary>
+        /// A copy of the prefab under the parent, or at the scene root when the parent is null.
+        /// </summary>
+        public static GameObject InstantiateFromReference(string referenceName, GameObject parent, bool worldPositionStays = true)
+        {
+            var prefab = Resources.Load<GameObject>(PrefabsFolder + referenceName);
+            return Object.Instantiate(prefab, parent != null ? parent.transform : null, worldPositionStays);
+        }
+
         public static GameObject AddChildFromReference(GameObject parent, string referenceName)
         {
             var prefab = Resources.Load<GameObject>(PrefabsFolder + referenceName);

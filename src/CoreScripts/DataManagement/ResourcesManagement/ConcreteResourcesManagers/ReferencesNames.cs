@@ -8,5 +8,6 @@ namespace CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManage
         public const string GameColorSchemes = "GameColorSchemes";
         public const string GameLocations = "GameLocations";
         public const string HardCurrency = "HardCurrency";
+        public const string Items = "Items";
     }
 }

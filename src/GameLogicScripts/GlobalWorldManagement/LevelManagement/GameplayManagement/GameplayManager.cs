@@ -1,3 +1,7 @@
+using CoreScripts;
+using CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManagers;
+using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.GlobalWorldObjectsViews.PlayerView;
+
 namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement
 {
     /// <summary>
@@ -6,8 +10,20 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
     /// </summary>
     public class GameplayManager
     {
+        /// <summary>
+        /// The player's view in this level, following the world's player.
+        /// </summary>
+        public PlayerViewController Player { get; private set; }
+
+        /// <summary>
+        /// The test configuration's items are given once the player is in the level.
+        /// </summary>
         public void Initialize()
         {
+            Player = AssetResourcesManager.InstantiateFromReference("Player", null).GetComponent<PlayerViewController>();
+            Player.Initialize(GlobalWorldController.Instance.EntityManager.PlayerController);
+
+            GameManager.Instance.DataManager.GameTestingDataManager.EnableIfNeeded();
         }
 
         public void ManualUpdate(float deltaTime)
@@ -16,6 +32,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
 
         public void ManualDestroy()
         {
+            Player.ManualDestroy();
         }
     }
 }

@@ -19,6 +19,43 @@ namespace CoreScripts.DataManagement.GameUtilitiesManagement.HelpersAndExtension
             return result;
         }
 
+        public static Dictionary<string, int> ConvertToDictStringInt(JSONObject json)
+        {
+            var result = new Dictionary<string, int>();
+            for (int i = 0; i < json.Count; i++)
+            {
+                result[json.keys[i]] = (int) json.list[i].i;
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// A missing field gives the default.
+        /// </summary>
+        public static string GetStringField(this JSONObject json, string key, string defaultValue = "")
+        {
+            return json.HasField(key) ? json[key].str : defaultValue;
+        }
+
+        public static int GetIntField(this JSONObject json, string key, int defaultValue = 0)
+        {
+            return json.HasField(key) ? (int) json[key].i : defaultValue;
+        }
+
+        public static bool GetBoolField(this JSONObject json, string key, bool defaultValue = false)
+        {
+            return json.HasField(key) ? json[key].b : defaultValue;
+        }
+
+        /// <summary>
+        /// Reads an [x, y, z] array; a missing field gives zero.
+        /// </summary>
+        public static Vector3 GetVector3Field(this JSONObject json, string key)
+        {
+            return json.HasField(key) ? new Vector3((float) json[key][0].n, (float) json[key][1].n, (float) json[key][2].n) : Vector3.zero;
+        }
+
         /// <summary>
         /// Reads a "#RRGGBB" or "#RRGGBBAA" string field; an unreadable value gives white.
         /// </summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CoreScripts.DataManagement.GameUtilitiesManagement.Attributes;
 using CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManagers;
 using CoreScripts.DisplayManagement.UiManagement.UiBaseControllers;
 using GameLogicScripts.GameDataManagement.CommonGameUi.UiHelpScripts;
