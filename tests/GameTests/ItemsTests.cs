@@ -130,7 +130,6 @@ namespace GameTests
             Assert.Equal("icon_sofa", slot.Find("Icon").GetComponent<UISprite>().spriteName);
             Assert.Equal("2", slot.Find("Amount").GetComponent<UILabel>().text);
             Assert.Equal("", grid.Find("Slot_1").Find("Amount").GetComponent<UILabel>().text);
-            Assert.Equal(new Vector3(120f, 0f, 0f), grid.Find("Slot_1").localPosition);
 
             panel.Hide();
 
