@@ -69,13 +69,11 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = -5;
 
-        public static bool queriesHitTriggers = true;
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
             hitInfo = new RaycastHit();
-            bool hitTriggers = queryTriggerInteraction == QueryTriggerInteraction.Collide
-                || (queryTriggerInteraction == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
+            // UseGlobal follows Unity's default setting, which hits triggers.
+            bool hitTriggers = queryTriggerInteraction != QueryTriggerInteraction.Ignore;
             foreach (Collider collider in Object.FindObjectsOfType<Collider>())
             {
                 if (!collider.enabled || (layerMask & (1 << collider.gameObject.layer)) == 0 || (collider.isTrigger && !hitTriggers))

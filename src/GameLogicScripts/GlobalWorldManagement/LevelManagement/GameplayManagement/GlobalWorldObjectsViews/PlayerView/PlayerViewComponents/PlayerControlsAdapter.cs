@@ -5,11 +5,8 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
     /// </summary>
     public class PlayerControlsAdapter
     {
-        private readonly PlayerViewController _playerViewController;
-
         public PlayerControlsAdapter(PlayerViewController playerViewController)
         {
-            _playerViewController = playerViewController;
         }
 
         public void ConnectToControlsInput()

@@ -7,11 +7,8 @@ namespace GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer.Glo
     /// </summary>
     public class PlayerRoomController
     {
-        private PlayerViewController _playerViewController;
-
         public void Initialize(PlayerViewController playerViewController)
         {
-            _playerViewController = playerViewController;
         }
 
         public void ManualUpdate(float deltaTime)
