@@ -1,5 +1,8 @@
 // Stand-in for the NGUI user-interface library: widgets keep what is set, UIRoot computes its
 // pixel size adjustment, UIEventListener keeps the callbacks a tap would invoke. Nothing is drawn.
+// NGUITools and BetterList are its helpers: the layer of a hierarchy, and a growable list.
+using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 public class UIWidget : MonoBehaviour
@@ -147,5 +150,57 @@ public class UIEventListener : MonoBehaviour
         }
 
         return listener;
+    }
+}
+
+public static class NGUITools
+{
+    public static void SetLayer(GameObject go, int layer)
+    {
+        go.layer = layer;
+        Transform t = go.transform;
+        for (int i = 0; i < t.childCount; i++)
+        {
+            SetLayer(t.GetChild(i).gameObject, layer);
+        }
+    }
+}
+
+public class BetterList<T> : IEnumerable<T>
+{
+    public T[] buffer = new T[0];
+    public int size;
+
+    public T this[int i]
+    {
+        get { return buffer[i]; }
+        set { buffer[i] = value; }
+    }
+
+    public void Add(T item)
+    {
+        if (size == buffer.Length)
+        {
+            System.Array.Resize(ref buffer, System.Math.Max(32, size * 2));
+        }
+        buffer[size++] = item;
+    }
+
+    public void Clear()
+    {
+        size = 0;
+    }
+
+    public IEnumerator<T> GetEnumerator()
+    {
+        for (int i = 0; i < size; i++)
+        {
+            yield return buffer[i];
+        }
+    }
+
+    IEnumerator IEnumerable.GetEnumerator()
+    {
+        return GetEnumerator();
     }
 }

@@ -49,4 +49,14 @@ namespace UnityEngine
     public sealed class ExecuteInEditMode : Attribute
     {
     }
+
+    /// <summary>
+    /// A component that turns its data into serializable fields and back. Nothing here serializes
+    /// scenes, so the engine never calls it.
+    /// </summary>
+    public interface ISerializationCallbackReceiver
+    {
+        void OnBeforeSerialize();
+        void OnAfterDeserialize();
+    }
 }

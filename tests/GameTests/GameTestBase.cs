@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using CoreScripts;
 using UnityEngine;
 using Xunit;
@@ -46,6 +48,22 @@ namespace GameTests
         {
             Engine.Reset();
             return Boot();
+        }
+
+        /// <summary>
+        /// Steps frames without game time until the condition holds (saves are written on other
+        /// threads), failing after ten seconds.
+        /// </summary>
+        protected static void WaitFor(Func<bool> condition)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed.TotalSeconds < 10)
+            {
+                Thread.Sleep(1);
+                Engine.Step(0f);
+            }
+
+            Assert.True(condition());
         }
 
         public void Dispose()

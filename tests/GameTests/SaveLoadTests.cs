@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.EventBusController;
 using CoreScripts.DataManagement.GameUtilitiesManagement.ShopManagement;
 using CoreScripts.DataManagement.SaveLoadManagement;
@@ -46,18 +44,6 @@ namespace GameTests
         }
 
         /// <summary>Background saves finish on worker threads: wait in real time, frames at no game time.</summary>
-        private static void WaitFor(Func<bool> condition)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!condition() && watch.Elapsed.TotalSeconds < 10)
-            {
-                Thread.Sleep(1);
-                Engine.Step(0f);
-            }
-
-            Assert.True(condition());
-        }
-
         private SaveLoadManager BootIntoLevel()
         {
             Boot();

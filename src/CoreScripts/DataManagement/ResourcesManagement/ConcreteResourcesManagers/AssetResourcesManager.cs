@@ -3,7 +3,8 @@ using UnityEngine;
 namespace CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManagers
 {
     /// <summary>
-    /// Creates scene objects, empty or from the prefabs under Resources/Prefabs by reference name.
+    /// Creates scene objects, empty or from the prefabs under Resources/Prefabs by reference name,
+    /// and loads materials by their path under Resources.
     /// </summary>
     public static class AssetResourcesManager
     {
@@ -23,6 +24,11 @@ namespace CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManage
         {
             var prefab = Resources.Load<GameObject>(PrefabsFolder + referenceName);
             return Object.Instantiate(prefab, parent != null ? parent.transform : null, worldPositionStays);
+        }
+
+        public static Material LoadMaterialFromReference(string referenceName)
+        {
+            return Resources.Load<Material>(referenceName);
         }
 
         public static GameObject AddChildFromReference(GameObject parent, string referenceName)

@@ -9,5 +9,6 @@ namespace CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManage
         public const string GameLocations = "GameLocations";
         public const string HardCurrency = "HardCurrency";
         public const string Items = "Items";
+        public const string RealtyHouses = "RealtyHouses";
     }
 }

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 namespace GameLogicScripts.GameDataManagement.CommonGameUi.UiHelpScripts
 {
     public static class GameHelper
@@ -5,6 +7,11 @@ namespace GameLogicScripts.GameDataManagement.CommonGameUi.UiHelpScripts
         public static void SetSprite(UISprite sprite, string spriteName)
         {
             sprite.spriteName = spriteName;
+        }
+
+        public static Vector3 AbsVector(Vector3 vector)
+        {
+            return new Vector3(Mathf.Abs(vector.x), Mathf.Abs(vector.y), Mathf.Abs(vector.z));
         }
     }
 }

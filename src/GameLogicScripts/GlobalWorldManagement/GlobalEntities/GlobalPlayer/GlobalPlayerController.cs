@@ -1,12 +1,13 @@
 using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.ModelViewEvent;
 using GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer.GlobalPlayerControllerComponents.InventoryManagement;
+using GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer.GlobalPlayerControllerComponents.PlayerLocationManagement;
 using UnityEngine;
 
 namespace GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer
 {
     /// <summary>
-    /// The player across levels: where it stands, its inventory and inbox. Its view in a level
-    /// follows it through "on_manual_update" messages.
+    /// The player across levels: where it stands, its inventory and inbox, its place and houses.
+    /// Its view in a level follows it through "on_manual_update" messages.
     /// </summary>
     public class GlobalPlayerController
     {
@@ -18,6 +19,7 @@ namespace GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer
         public ModelViewEventBroadcaster ModelViewEventBroadcaster { get; private set; }
         public InventoryController InventoryController { get; private set; }
         public PlayerInboxController InboxController { get; private set; }
+        public PlayerCurrentLocationManager CurrentLocationManager { get; private set; }
 
         public void Initialize(GlobalWorldController worldController)
         {
@@ -25,6 +27,8 @@ namespace GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer
             ModelViewEventBroadcaster = new ModelViewEventBroadcaster();
             InventoryController = new InventoryController();
             InboxController = new PlayerInboxController(InventoryController);
+            CurrentLocationManager = new PlayerCurrentLocationManager();
+            CurrentLocationManager.Initialize();
         }
 
         public GlobalWorldController GetWorldController()

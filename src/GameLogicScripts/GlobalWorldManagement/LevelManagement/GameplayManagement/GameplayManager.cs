@@ -1,6 +1,7 @@
 using CoreScripts;
 using CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManagers;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.GlobalWorldObjectsViews.PlayerView;
+using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.HouseObjects;
 
 namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement
 {
@@ -16,12 +17,22 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
         public PlayerViewController Player { get; private set; }
 
         /// <summary>
-        /// The test configuration's items are given once the player is in the level.
+        /// The rooms of the level's house.
+        /// </summary>
+        public HouseManager HouseManager { get; private set; }
+
+        /// <summary>
+        /// The house is restored, or built from its template on the first visit, once the player
+        /// is in the level; then the test configuration's items are given.
         /// </summary>
         public void Initialize()
         {
             Player = AssetResourcesManager.InstantiateFromReference("Player", null).GetComponent<PlayerViewController>();
             Player.Initialize(GlobalWorldController.Instance.EntityManager.PlayerController);
+
+            HouseManager = AssetResourcesManager.CreateEmptyGameObject("HouseManager", null).AddComponent<HouseManager>();
+            HouseManager.Initialize();
+            HouseManager.RestoreFromSaveData();
 
             GameManager.Instance.DataManager.GameTestingDataManager.EnableIfNeeded();
         }
@@ -32,6 +43,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
 
         public void ManualDestroy()
         {
+            HouseManager.ManualDestroy();
             Player.ManualDestroy();
         }
     }

@@ -57,6 +57,26 @@ namespace CoreScripts.DataManagement.GameUtilitiesManagement.HelpersAndExtension
         }
 
         /// <summary>
+        /// The elements of an array field; a missing field gives none.
+        /// </summary>
+        public static List<JSONObject> GetListJsonObjects(JSONObject json, string key)
+        {
+            return json.HasField(key) ? json[key].list : new List<JSONObject>();
+        }
+
+        /// <summary>
+        /// Writes an [x, y, z] array, as GetVector3Field reads it.
+        /// </summary>
+        public static void AddVector3(this JSONObject json, Vector3 vector, string key)
+        {
+            var array = new JSONObject(JSONObject.Type.ARRAY);
+            array.Add(vector.x);
+            array.Add(vector.y);
+            array.Add(vector.z);
+            json.AddField(key, array);
+        }
+
+        /// <summary>
         /// Reads a "#RRGGBB" or "#RRGGBBAA" string field; an unreadable value gives white.
         /// </summary>
         public static Color GetColorHexField(JSONObject json, string key)

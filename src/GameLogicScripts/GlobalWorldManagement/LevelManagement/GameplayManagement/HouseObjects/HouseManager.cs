@@ -42,7 +42,8 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
 				"HoleClosed",
 				"SurfaceChanged",
 				"HoleDestroy",
-				"RoomInitialized"
+				"RoomInitialized",
+				"DestroyVacuumCleanerGarbage"
 			};
 		}
 		

@@ -205,9 +205,9 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
                 if (col == null) continue;
                 GameObject gameObject = col.gameObject;
                 colliderToLayer[col] = gameObject.layer;
-                // Moves the target colliders onto layer 11 so the 1 << 11 mask below hits only
+                // Moves the target colliders onto layer 31 so the 1 << 31 mask below hits only
                 // them; the original layers are restored after the lattice is cast.
-                gameObject.layer = 11;
+                gameObject.layer = 31;
             }
             // Moves the start from the bounds center to the corner nearest the ray origin along
             // all three axes.
@@ -221,7 +221,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
                     Vector3 cur = start + xAxis * x * _step + zAxis * z * _step;
                     // A single-element hit buffer keeps only one hit per ray, and the ray length
                     // covers the full extended depth.
-                    int raycastHitCount = Physics.RaycastNonAlloc(cur, raycastDirection, raycastHits, length, 1 << 11, QueryTriggerInteraction.Ignore);
+                    int raycastHitCount = Physics.RaycastNonAlloc(cur, raycastDirection, raycastHits, length, 1 << 31, QueryTriggerInteraction.Ignore);
                     // Missed rays keep the lattice position so the indexing below stays aligned at
                     // x * zSize + z.
                     pointInfos.Add(raycastHitCount <= 0

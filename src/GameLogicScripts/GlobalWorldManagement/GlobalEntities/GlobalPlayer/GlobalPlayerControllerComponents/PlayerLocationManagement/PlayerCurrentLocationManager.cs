@@ -1,0 +1,23 @@
+using CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManagers;
+using GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer.GlobalPlayerControllerComponents.PlayerLocationManagement.RealtyManagement;
+
+namespace GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer.GlobalPlayerControllerComponents.PlayerLocationManagement
+{
+    /// <summary>
+    /// Where the player is (at home to start with), the houses he owns and his work quest.
+    /// </summary>
+    public class PlayerCurrentLocationManager
+    {
+        public LocationType CurrentLocationType { get; private set; }
+        public PlayerRealtyController PlayerRealtyController { get; private set; }
+        public PlayerQuestManager PlayerQuestManager { get; private set; }
+
+        public void Initialize()
+        {
+            CurrentLocationType = LocationType.Home;
+            PlayerRealtyController = new PlayerRealtyController();
+            PlayerRealtyController.Initialize(new JSONObject(ReferencesManager.Instance.GetReference(ReferencesNames.RealtyHouses)));
+            PlayerQuestManager = new PlayerQuestManager();
+        }
+    }
+}
