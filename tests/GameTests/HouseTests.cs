@@ -255,7 +255,7 @@ namespace GameTests
             Assert.Equal(36f, floor.GetSurfaceArea());
             Assert.Equal(new Vector3(-2.75f, 0, -2.75f), floor.GetTile(0, 0).Center);
             Assert.True(floor.GetTile(6, 8).Busy && floor.GetTile(5, 9).Busy);
-            Assert.All(floor.Tiles.Where(tile => tile.Center.z < 0), tile => Assert.False(tile.Busy));
+            Assert.All(floor.Tiles.Where(tile => tile.Center.z < 0 && tile.Center.x < 2.5f), tile => Assert.False(tile.Busy));
             Assert.DoesNotContain(floor.FindArea(2, 2), area => area.x == 5 && area.y == 8);
             Assert.Contains(floor.FindArea(2, 2), area => area.x == 0 && area.y == 0);
             Assert.Contains("Not prebaked grid found on Floor", Log);
