@@ -1,4 +1,4 @@
-// Stand-in for Unity's API: renderers, mesh filter, camera and light as plain components that keep their values.
+// Stand-in for Unity's API: renderers, mesh filter, camera, light and animator as plain components that keep their values.
 using System;
 using System.Collections.Generic;
 
@@ -129,5 +129,23 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
+    }
+
+    /// <summary>
+    /// Plays no animation: it keeps which triggers are set.
+    /// </summary>
+    public class Animator : Behaviour
+    {
+        private readonly HashSet<string> _triggers = new HashSet<string>();
+
+        public void SetTrigger(string name)
+        {
+            _triggers.Add(name);
+        }
+
+        public void ResetTrigger(string name)
+        {
+            _triggers.Remove(name);
+        }
     }
 }

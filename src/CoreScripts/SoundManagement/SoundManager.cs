@@ -6,7 +6,15 @@ namespace CoreScripts.SoundManagement
     {
         public static SoundManager Instance { get; } = new SoundManager();
 
+        public void PlayGameFx(string soundName)
+        {
+        }
+
         public void PlayGameFxForced(string soundName, float delay = 0f, float volume = 1f, bool loop = false)
+        {
+        }
+
+        public void StopGameFx(string soundName, float fade = 0f)
         {
         }
     }

@@ -16,6 +16,11 @@ namespace CoreScripts.DataManagement.GameUtilitiesManagement.ShopManagement
 
         private int _amount;
 
+        public int Amount
+        {
+            get { return _amount; }
+        }
+
         public void Initialize()
         {
             Instance = this;

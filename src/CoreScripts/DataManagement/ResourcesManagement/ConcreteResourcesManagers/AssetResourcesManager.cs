@@ -26,6 +26,25 @@ namespace CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManage
             return Object.Instantiate(prefab, parent != null ? parent.transform : null, worldPositionStays);
         }
 
+        /// <summary>
+        /// A copy of the prefab under the parent, keeping the prefab's own local position,
+        /// rotation and scale.
+        /// </summary>
+        public static GameObject InstantiateFromReferenceTransformSaving(string referenceName, Transform parent)
+        {
+            return Object.Instantiate(Resources.Load<GameObject>(PrefabsFolder + referenceName), parent, false);
+        }
+
+        /// <summary>
+        /// As InstantiateFromReferenceTransformSaving, turned as the parent is.
+        /// </summary>
+        public static GameObject InstantiateFromReferenceScaleAndPositionSaving(string referenceName, Transform parent)
+        {
+            var instance = InstantiateFromReferenceTransformSaving(referenceName, parent);
+            instance.transform.localRotation = Quaternion.identity;
+            return instance;
+        }
+
         public static Material LoadMaterialFromReference(string referenceName)
         {
             return Resources.Load<Material>(referenceName);

@@ -33,7 +33,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
 		/// Casts through the viewport centre (0.5, 0.5). When the camera is missing it returns
 		/// false with an empty hit, so callers must check the result before reading hitInfo.
 		/// </summary>
-		public bool RaycastInCenterCameraIgnorePlayer(out RaycastHit hitInfo, float dist, int layerMask = Physics.DefaultRaycastLayers, QueryTriggerInteraction triggerInteraction = QueryTriggerInteraction.UseGlobal)
+		public bool RaycastInCenterCameraIgnorePlayer(out RaycastHit hitInfo, float dist = 2f, int layerMask = Physics.DefaultRaycastLayers, QueryTriggerInteraction triggerInteraction = QueryTriggerInteraction.UseGlobal)
 		{
 			Camera cam = _playerCameraFxController.PlayerCamera.GetCamera();
 			if ((UnityEngine.Object) cam != (UnityEngine.Object) null)

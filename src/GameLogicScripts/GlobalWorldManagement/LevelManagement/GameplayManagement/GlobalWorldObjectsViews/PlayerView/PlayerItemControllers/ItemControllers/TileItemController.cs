@@ -1,11 +1,7 @@
-using CoreScripts.DataManagement.GameUtilitiesManagement.BaseClasses;
-using CoreScripts.DataManagement.GameUtilitiesManagement.Constants;
 using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.EventBusController;
 using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.UiEvents;
-using CoreScripts.DataManagement.GameUtilitiesManagement.Utilities;
 using CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManagers;
 using CoreScripts.SoundManagement;
-using CoreScripts.VibrationManagement;
 using DG.Tweening;
 using GameLogicScripts.GameDataManagement.CommonGameUi.ConcreteUiEvents;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.GlobalWorldObjectsViews.PlayerView.PlayerItemControllers.ItemControllers.ActionFSM.ItemControllerFsm;
@@ -121,7 +117,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
 
         private void PushModelToPull()
         {
-            PoolController.Push(SelectedItem.Item.PrefabsProperties.InHandPrefab, ToolController);
+            PoolController.Push(SelectedItem.Item.PrefabsProperties.InHandPrefab, ToolController, false);
             // The reference is cleared once the tool has been pooled under its in-hand prefab key.
             ToolController = null;
         }

@@ -1,0 +1,10 @@
+namespace GameLogicScripts.GameDataManagement.EventBusMessages
+{
+    public enum SurfacePlacingeUpdateType
+    {
+        Placed,
+        Moved,
+        Updated,
+        Removed
+    }
+}
