@@ -2,9 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using CoreScripts;
+using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.EventBusController;
+using GameLogicScripts.GlobalWorldManagement.LevelManagement;
+using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.HouseObjects;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -35,7 +40,7 @@ namespace GameTests
             }
 
             Directory.CreateDirectory(SaveFolder);
-            Engine.Reset();
+            NewProcess();
             Application.logMessageReceived += OnLogMessage;
         }
 
@@ -44,10 +49,53 @@ namespace GameTests
             return new GameObject("GameManager").AddComponent<GameManager>();
         }
 
+        protected sealed class Recorder : ISubscriber
+        {
+            public readonly List<BaseEventBusMessage> Messages = new List<BaseEventBusMessage>();
+
+            public void ReceiveMessage(BaseEventBusMessage baseMessage)
+            {
+                Messages.Add(baseMessage);
+            }
+        }
+
+        protected GameObject Level { get; private set; }
+
+        protected T Part<T>(string path) where T : Component => Level.transform.Find(path).GetComponent<T>();
+
+        /// <summary>
+        /// Boots into the home level with the test house put into the scene as it loads; rename
+        /// gives a room another id on this visit.
+        /// </summary>
+        protected HouseManager BootIntoHouse(string renameBathroomTo = null)
+        {
+            SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                Level = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Levels/HomeLevel"), null, true);
+                if (renameBathroomTo != null)
+                {
+                    Level.transform.Find("Bathroom").GetComponent<RoomController>().UniqueId = renameBathroomTo;
+                }
+            };
+            Boot();
+            Engine.Run(4f);
+            return LevelManager.Instance.GameplayManager.HouseManager;
+        }
+
         protected GameManager Restart()
         {
-            Engine.Reset();
+            NewProcess();
             return Boot();
+        }
+
+        /// <summary>
+        /// What a new process starts from: a fresh engine and a fresh event bus, so no plain
+        /// subscriber of the last run hears this one.
+        /// </summary>
+        protected static void NewProcess()
+        {
+            Engine.Reset();
+            typeof(EventBus).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         /// <summary>

@@ -11,47 +11,13 @@ using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.
 using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.InteractiveObjects.FurnitureItems;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.InteractiveObjects.WorldInteractive;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace GameTests
 {
     public class HouseTests : GameTestBase
     {
-        private sealed class Recorder : ISubscriber
-        {
-            public readonly List<BaseEventBusMessage> Messages = new List<BaseEventBusMessage>();
-
-            public void ReceiveMessage(BaseEventBusMessage baseMessage)
-            {
-                Messages.Add(baseMessage);
-            }
-        }
-
         private static ItemBase Item(string name) => ItemBasePool.Instance.GetItem(name);
-
-        private GameObject _level;
-
-        private T Part<T>(string path) where T : Component => _level.transform.Find(path).GetComponent<T>();
-
-        /// <summary>
-        /// Boots into the home level with the test house put into the scene as it loads; rename
-        /// gives a room another id on this visit.
-        /// </summary>
-        private HouseManager BootIntoHouse(string renameBathroomTo = null)
-        {
-            SceneManager.sceneLoaded += (scene, mode) =>
-            {
-                _level = Object.Instantiate(Resources.Load<GameObject>("Levels/HomeLevel"), null, true);
-                if (renameBathroomTo != null)
-                {
-                    _level.transform.Find("Bathroom").GetComponent<RoomController>().UniqueId = renameBathroomTo;
-                }
-            };
-            Boot();
-            Engine.Run(4f);
-            return LevelManager.Instance.GameplayManager.HouseManager;
-        }
 
         private static void Publish(string name)
         {
@@ -126,7 +92,7 @@ namespace GameTests
             Assert.True(house == null);
             WaitFor(() => File.Exists(Path.Combine(SaveFolder, "home_house_manager.kgs")));
 
-            Engine.Reset();
+            NewProcess();
             house = BootIntoHouse("guest_room");
             Assert.Equal(livingSave, RoomSave(house, "living_room"));
             Assert.Equal(holes, house.GetRoom("living_room").GetWallHolesCountInThisRoom());
