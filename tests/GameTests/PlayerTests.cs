@@ -5,10 +5,13 @@ using System.Threading;
 using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.EventBusController;
 using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.UiEvents;
 using CoreScripts.DataManagement.GameUtilitiesManagement.ShopManagement;
+using CoreScripts.DataManagement.GameUtilitiesManagement.HelpersAndExtensions.WorkWithFiles;
 using CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManagers;
+using CoreScripts.DataManagement.SaveLoadManagement;
 using GameLogicScripts.GameDataManagement.TemplateSystem.Items.ItemBaseManagement;
 using GameLogicScripts.GameDataManagement.TemplateSystem.Items.ItemHolderManagement;
 using GameLogicScripts.GlobalWorldManagement;
+using GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.GlobalWorldObjectsViews.PlayerView;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.GlobalWorldObjectsViews.PlayerView.PlayerItemControllers.ToolControllers;
@@ -44,6 +47,8 @@ namespace GameTests
         {
             _uiEvents.Add(uiEvent);
         }
+
+        private static GlobalPlayerController PlayerModel => GlobalWorldController.Instance.EntityManager.PlayerController;
 
         private static PlayerViewController Player => LevelManager.Instance.GameplayManager.Player;
 
@@ -131,6 +136,8 @@ namespace GameTests
             GlobalWorldController.Instance.OnLocalLevelUnload();
             Engine.Step();
             Assert.True(player == null);
+            Assert.Equal(new Vector3(1f, 1f, 1f), new JSONObject(SaveLoadManager.Instance.CommonComponentSaver
+                .GetCommonComponent(PlayerModel)).GetVector3Field("local_position"));
             EventBus.Instance.Publish(Topic.PlayerEvents, new BaseEventBusMessage(Topic.PlayerEvents, "Respawn"));
             EventBus.Instance.Publish(Topic.InventoryEvents, new BaseEventBusMessage(Topic.InventoryEvents, "SelectEmptyHands"));
             Assert.Single(_uiEvents, e => e.MessageType == UiEventType.ShowLogText);

@@ -56,7 +56,7 @@ namespace GameTests
         public void SaveGameSync_WritesDirtyComponentsAndWalletEncrypted_AndSkipsCleanOnes()
         {
             SaveLoadManager saver = BootIntoLevel();
-            var player = new SavedComponent { Name = "player", Data = "{\"level\":3}" };
+            var player = new SavedComponent { Name = "work_controller", Data = "{\"level\":3}" };
             var skills = new SavedComponent { Name = "skills_manager", Dirty = false };
             var house = new SavedComponent { Name = "house_manager", Data = "{\"rooms\":2}" };
             saver.CommonComponentSaver.AddComponentToSaveList(player);
@@ -79,13 +79,13 @@ namespace GameTests
         public void Autosave_SavesAtOnceThenEveryThirtySeconds_InOneLoop_UntilDisabled()
         {
             SaveLoadManager saver = BootIntoLevel();
-            var player = new SavedComponent { Name = "player" };
+            var player = new SavedComponent { Name = "work_controller" };
             saver.CommonComponentSaver.AddComponentToSaveList(player);
 
             Publish("EnableAutoSave");
             Publish("EnableAutoSave");
             Assert.Equal(1, player.Saves);
-            WaitFor(() => File.Exists(FilePath("common_component_player")));
+            WaitFor(() => File.Exists(FilePath("common_component_work_controller")));
 
             player.Dirty = true;
             Engine.Run(29f);
@@ -105,7 +105,7 @@ namespace GameTests
         public void Continue_ANewRunReadsBackWhatLeavingTheLevelSaved_WalletIncluded()
         {
             SaveLoadManager saver = BootIntoLevel();
-            saver.CommonComponentSaver.AddComponentToSaveList(new SavedComponent { Name = "player", Data = "{\"xp\":7}" });
+            saver.CommonComponentSaver.AddComponentToSaveList(new SavedComponent { Name = "work_controller", Data = "{\"xp\":7}" });
             saver.SceneComponentSaver.AddComponentToSaveList(new SavedComponent { Name = "grass_manager", Data = "{\"cut\":1}" });
             Assert.False(HardCurrency.Instance.PayPrice(1001));
             Assert.True(HardCurrency.Instance.PayPrice(400));
@@ -115,7 +115,7 @@ namespace GameTests
             Engine.Run(4f);
 
             saver = SaveLoadManager.Instance;
-            Assert.Equal("{\"xp\":7}", saver.CommonComponentSaver.GetCommonComponent(new SavedComponent { Name = "player" }));
+            Assert.Equal("{\"xp\":7}", saver.CommonComponentSaver.GetCommonComponent(new SavedComponent { Name = "work_controller" }));
             Assert.Equal("{\"cut\":1}", saver.SceneComponentSaver.GetGameLocationComponent(new SavedComponent { Name = "grass_manager" }));
             Assert.False(HardCurrency.Instance.PayPrice(601));
             Assert.True(HardCurrency.Instance.PayPrice(600));
@@ -124,7 +124,7 @@ namespace GameTests
         [Fact]
         public void ClearOne_DeletesOnlyThatComponentsOrThatLocationsFiles()
         {
-            string[] modules = { "common_component_player", "common_component_quest_manager", "home_grass_manager", "home_house_manager", "yard_house_manager" };
+            string[] modules = { "common_component_work_controller", "common_component_quest_manager", "home_grass_manager", "home_house_manager", "yard_house_manager" };
             foreach (string module in modules)
             {
                 FileReadWriteSaveHelper.Instance.WriteSync(module, "{}", Pass);
@@ -132,7 +132,7 @@ namespace GameTests
             Boot();
             SaveLoadManager saver = SaveLoadManager.Instance;
 
-            saver.CommonComponentSaver.ClearComponentData(new SavedComponent { Name = "player" });
+            saver.CommonComponentSaver.ClearComponentData(new SavedComponent { Name = "work_controller" });
             saver.SceneComponentSaver.ClearComponentData(new SavedComponent { Name = "grass_manager" });
             Assert.Equal(new[] { false, true, false, true, true }, modules.Select(module => File.Exists(FilePath(module))));
 
@@ -145,7 +145,7 @@ namespace GameTests
         {
             Boot();
             SaveLoadManager saver = SaveLoadManager.Instance;
-            var player = new SavedComponent { Name = "player" };
+            var player = new SavedComponent { Name = "work_controller" };
             var house = new SavedComponent { Name = "house_manager" };
 
             saver.CommonComponentSaver.AddComponentToSaveList(player);
