@@ -8,12 +8,9 @@ namespace GameLogicScripts.GameDataManagement.CommonGameUi.ConcreteUiEvents
     /// </summary>
     public class UiModeChangeMessage : UiEventBase
     {
-        public PlayerControlsMode ControlsMode { get; private set; }
-
         public UiModeChangeMessage(string messageName, PlayerControlsMode controlsMode)
             : base(UiEventType.UiModeChange, messageName, controlsMode)
         {
-            ControlsMode = controlsMode;
         }
     }
 }

@@ -7,12 +7,9 @@ namespace GameLogicScripts.GameDataManagement.CommonGameUi.ConcreteUiEvents
     /// </summary>
     public class UiShowLogTextMessage : UiEventBase
     {
-        public string Text { get; private set; }
-
         public UiShowLogTextMessage(string messageName, string text)
             : base(UiEventType.ShowLogText, messageName, text)
         {
-            Text = text;
         }
     }
 }

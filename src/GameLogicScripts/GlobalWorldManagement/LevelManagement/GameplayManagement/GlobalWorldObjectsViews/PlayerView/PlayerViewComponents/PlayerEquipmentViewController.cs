@@ -27,8 +27,6 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
 
         private BaseItemController _activeItemController;
 
-        public ItemHolder SelectedItem { get; private set; }
-
         public void Initialize()
         {
             var handsController = GetComponent<HandsController>();
@@ -87,7 +85,6 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             }
 
             _activeItemController?.Deactivate();
-            SelectedItem = itemHolder;
             _activeItemController = itemController;
             _activeItemController.Activate(itemHolder);
         }

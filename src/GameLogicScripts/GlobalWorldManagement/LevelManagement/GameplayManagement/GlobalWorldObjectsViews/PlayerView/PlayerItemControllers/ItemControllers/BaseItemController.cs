@@ -43,10 +43,6 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
         {
             ActionFsm.GoTo(null);
             OnDeactivate();
-            if (HandsController.ItemController == this)
-            {
-                HandsController.ItemController = null;
-            }
         }
 
         public void ManualUpdate(float deltaTime)
