@@ -19,7 +19,7 @@ namespace GameTests
 {
     public class ItemsTests : GameTestBase
     {
-        private sealed class Recorder : IModelViewSubscriber
+        private sealed class ModelViewRecorder : IModelViewSubscriber
         {
             public readonly List<string> Messages = new List<string>();
 
@@ -94,7 +94,7 @@ namespace GameTests
             Assert.Same(GlobalWorldController.Instance.EntityManager.PlayerController, player);
             Inventory inventory = player.InventoryController.PlayerInventory;
             Assert.Equal("", Slot(inventory, 0));
-            var recorder = new Recorder();
+            var recorder = new ModelViewRecorder();
             inventory.Subscribe(recorder);
 
             player.InboxController.AddToInventory(new Dictionary<ItemBase, int> { { Item("paint_roller"), 1 }, { Item("tile_white"), 5 } });
