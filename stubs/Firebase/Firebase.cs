@@ -34,5 +34,32 @@ namespace Firebase.Analytics
         {
             Debug.Log("FirebaseAnalytics: collection enabled = " + enabled);
         }
+
+        public static void LogEvent(string name, string parameterName, string parameterValue)
+        {
+            LogEvent(name, new Parameter(parameterName, parameterValue));
+        }
+
+        public static void LogEvent(string name, params Parameter[] parameters)
+        {
+            Debug.Log("FirebaseAnalytics: " + name + " " + string.Join(", ", System.Array.ConvertAll(parameters, p => p.ToString())));
+        }
+    }
+
+    public class Parameter
+    {
+        private readonly string _name;
+        private readonly string _value;
+
+        public Parameter(string name, string value)
+        {
+            _name = name;
+            _value = value;
+        }
+
+        public override string ToString()
+        {
+            return _name + "=" + _value;
+        }
     }
 }

@@ -17,6 +17,7 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
+        public Vector3 normal { get; internal set; }
     }
 
     public abstract class Collider : Component
@@ -25,9 +26,10 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
 
         /// <summary>
-        /// Where the ray enters the collider, as a distance along it; a ray starting inside misses.
+        /// Where the ray enters the collider, as a distance along it, and the normal of the face it
+        /// enters; a ray starting inside misses.
         /// </summary>
-        internal abstract bool IntersectRay(Ray ray, out float distance);
+        internal abstract bool IntersectRay(Ray ray, out float distance, out Vector3 normal);
 
         /// <summary>
         /// The distance from a point to the collider's volume; zero inside.
@@ -45,8 +47,9 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
 
-        internal override bool IntersectRay(Ray ray, out float distance)
+        internal override bool IntersectRay(Ray ray, out float distance, out Vector3 normal)
         {
+            normal = Vector3.zero;
             // In the box's local space the ray stays a line with the same parameter.
             Vector3 origin = transform.InverseTransformPoint(ray.origin) - center;
             Vector3 direction = transform.InverseTransformPoint(ray.origin + ray.direction) - center - origin;
@@ -68,6 +71,12 @@ namespace UnityEngine
                 }
                 float t1 = (-half - o) / d;
                 float t2 = (half - o) / d;
+                if (System.Math.Min(t1, t2) > enter)
+                {
+                    // The entered face looks back along the ray on this axis.
+                    float back = d > 0f ? -1f : 1f;
+                    normal = transform.rotation * (axis == 0 ? new Vector3(back, 0f, 0f) : (axis == 1 ? new Vector3(0f, back, 0f) : new Vector3(0f, 0f, back)));
+                }
                 enter = System.Math.Max(enter, System.Math.Min(t1, t2));
                 exit = System.Math.Min(exit, System.Math.Max(t1, t2));
             }
@@ -222,9 +231,9 @@ namespace UnityEngine
             List<RaycastHit> hits = new List<RaycastHit>();
             foreach (Collider collider in Candidates(layerMask, queryTriggerInteraction))
             {
-                if (collider.IntersectRay(ray, out float distance) && distance <= maxDistance)
+                if (collider.IntersectRay(ray, out float distance, out Vector3 normal) && distance <= maxDistance)
                 {
-                    hits.Add(new RaycastHit { collider = collider, point = ray.GetPoint(distance), distance = distance });
+                    hits.Add(new RaycastHit { collider = collider, point = ray.GetPoint(distance), distance = distance, normal = normal });
                 }
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));

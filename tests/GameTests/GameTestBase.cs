@@ -6,7 +6,9 @@ using System.Reflection;
 using System.Threading;
 using CoreScripts;
 using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.EventBusController;
+using GameLogicScripts.GameDataManagement.TemplateSystem.Items.ItemHolderManagement;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement;
+using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.GlobalWorldObjectsViews.PlayerView;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.HouseObjects;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -80,6 +82,36 @@ namespace GameTests
             Boot();
             Engine.Run(4f);
             return LevelManager.Instance.GameplayManager.HouseManager;
+        }
+
+        protected static PlayerViewController Player => LevelManager.Instance.GameplayManager.Player;
+
+        /// <summary>
+        /// Turns the camera at the target and gives the item in hand time to look.
+        /// </summary>
+        protected static void Aim(Vector3 eye, Vector3 target)
+        {
+            Player.CachedTransform.position = eye - new Vector3(0f, 1.7f, 0f);
+            Player.PlayerCameraFxController.PlayerCamera.transform.forward = target - eye;
+            Engine.Run(0.6f);
+        }
+
+        /// <summary>
+        /// Takes the item in hand, as the inventory does.
+        /// </summary>
+        protected static void Select(string item)
+        {
+            EventBus.Instance.Publish(Topic.InventoryEvents,
+                new BaseEventBusMessage(Topic.InventoryEvents, "SelectItem", ItemHolderFactory.Instance.GetItem(item, 1)));
+            Engine.Run(0.6f);
+        }
+
+        protected static void Hold(float seconds)
+        {
+            Player.PlayerControls.StartUse();
+            Engine.Run(seconds);
+            Player.PlayerControls.StopUse();
+            Engine.Step();
         }
 
         protected GameManager Restart()

@@ -50,18 +50,6 @@ namespace GameTests
 
         private static GlobalPlayerController PlayerModel => GlobalWorldController.Instance.EntityManager.PlayerController;
 
-        private static PlayerViewController Player => LevelManager.Instance.GameplayManager.Player;
-
-        /// <summary>
-        /// Turns the camera at the target and gives the tool in hand time to look.
-        /// </summary>
-        private static void Aim(Vector3 eye, Vector3 target)
-        {
-            Player.CachedTransform.position = eye - new Vector3(0f, 1.7f, 0f);
-            Player.PlayerCameraFxController.PlayerCamera.transform.forward = target - eye;
-            Engine.Run(0.6f);
-        }
-
         /// <summary>
         /// Aims at a point of the north wall's face where no hole is in the way.
         /// </summary>
@@ -89,21 +77,6 @@ namespace GameTests
         }
 
         private static float Yaw(Transform transform) => (transform.localEulerAngles.y + 180f) % 360f - 180f;
-
-        private static void Select(string item)
-        {
-            EventBus.Instance.Publish(Topic.InventoryEvents,
-                new BaseEventBusMessage(Topic.InventoryEvents, "SelectItem", ItemHolderFactory.Instance.GetItem(item, 1)));
-            Engine.Run(0.6f);
-        }
-
-        private static void Hold(float seconds)
-        {
-            Player.PlayerControls.StartUse();
-            Engine.Run(seconds);
-            Player.PlayerControls.StopUse();
-            Engine.Step();
-        }
 
         private string LastHint => (string) _uiEvents.Last(e => e.MessageName == "ShowInteractionHint").CustomData;
 

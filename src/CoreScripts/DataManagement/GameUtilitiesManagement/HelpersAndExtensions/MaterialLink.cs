@@ -27,6 +27,11 @@ namespace CoreScripts.DataManagement.GameUtilitiesManagement.HelpersAndExtension
             Renderer.sharedMaterials = materials;
         }
 
+        public Material GetSharedMaterial()
+        {
+            return Renderer.sharedMaterials[MaterialIndex];
+        }
+
         public Material GetInstanceMaterial()
         {
             return Renderer.materials[MaterialIndex];

@@ -52,6 +52,15 @@ namespace CoreScripts.DataManagement.GameUtilitiesManagement.ShopManagement
         }
 
         /// <summary>
+        /// Adds money the player earned and saves the new balance in the background.
+        /// </summary>
+        public void AddAmount(int amount)
+        {
+            _amount += amount;
+            SaveData();
+        }
+
+        /// <summary>
         /// A synchronous save drops the queued background saves first, as the savers do.
         /// </summary>
         public void SaveData(bool sync = false)

@@ -45,6 +45,19 @@ namespace CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManage
             return instance;
         }
 
+        /// <summary>
+        /// A copy of the prefab keeping its own scale, at the origin of the parent (a Transform
+        /// or a GameObject), or of the scene when there is none.
+        /// </summary>
+        public static GameObject InstantiateFromReferenceScaleSaving(string referenceName, Object parent = null)
+        {
+            var parentTransform = parent is GameObject parentGameObject ? parentGameObject.transform : parent as Transform;
+            var instance = InstantiateFromReferenceTransformSaving(referenceName, parentTransform);
+            instance.transform.localPosition = Vector3.zero;
+            instance.transform.localRotation = Quaternion.identity;
+            return instance;
+        }
+
         public static Material LoadMaterialFromReference(string referenceName)
         {
             return Resources.Load<Material>(referenceName);

@@ -2,6 +2,12 @@ using CoreScripts;
 using CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManagers;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.GlobalWorldObjectsViews.PlayerView;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.HouseObjects;
+using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.InteractiveObjects.CeilingItems;
+using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.InteractiveObjects.FurnitureItems;
+using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.InteractiveObjects.InteriorPlacerItems;
+using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.InteractiveObjects.SurfacePlacingItems;
+using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.InteractiveObjects.WallFurnitureItems;
+using UnityEngine;
 
 namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement
 {
@@ -21,9 +27,17 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
         /// </summary>
         public HouseManager HouseManager { get; private set; }
 
+        private FurnitureItemsManager _furnitureItemsManager;
+        private WallFurnitureItemsManager _wallFurnitureItemsManager;
+        private CeilingItemsManager _ceilingItemsManager;
+        private SurfacePlacingItemsManager _surfacePlacingItemsManager;
+        private InteriorPlacerItemsManager _interiorPlacerItemsManager;
+
         /// <summary>
         /// The house is restored, or built from its template on the first visit, once the player
-        /// is in the level; then the test configuration's items are given.
+        /// is in the level; the item managers listen before that, so the furniture the rooms put
+        /// in is theirs, and restore their items after it, into its rooms. Then the test
+        /// configuration's items are given.
         /// </summary>
         public void Initialize()
         {
@@ -32,7 +46,23 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
 
             HouseManager = AssetResourcesManager.CreateEmptyGameObject("HouseManager", null).AddComponent<HouseManager>();
             HouseManager.Initialize();
+            _furnitureItemsManager = CreateManager<FurnitureItemsManager>();
+            _furnitureItemsManager.Initialize();
+            _wallFurnitureItemsManager = CreateManager<WallFurnitureItemsManager>();
+            _wallFurnitureItemsManager.Initialize();
+            _ceilingItemsManager = CreateManager<CeilingItemsManager>();
+            _ceilingItemsManager.Initialize();
+            _surfacePlacingItemsManager = CreateManager<SurfacePlacingItemsManager>();
+            _surfacePlacingItemsManager.Initialize();
+            _interiorPlacerItemsManager = CreateManager<InteriorPlacerItemsManager>();
+            _interiorPlacerItemsManager.Initialize();
+
             HouseManager.RestoreFromSaveData();
+            _furnitureItemsManager.RestoreFromSaveData();
+            _wallFurnitureItemsManager.RestoreFromSaveData();
+            _ceilingItemsManager.RestoreFromSaveData();
+            _surfacePlacingItemsManager.RestoreFromSaveData();
+            _interiorPlacerItemsManager.RestoreFromSaveData();
 
             GameManager.Instance.DataManager.GameTestingDataManager.EnableIfNeeded();
         }
@@ -43,8 +73,18 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
 
         public void ManualDestroy()
         {
+            _furnitureItemsManager.ManualDestroy();
+            _wallFurnitureItemsManager.ManualDestroy();
+            _ceilingItemsManager.ManualDestroy();
+            _surfacePlacingItemsManager.ManualDestroy();
+            _interiorPlacerItemsManager.ManualDestroy();
             HouseManager.ManualDestroy();
             Player.ManualDestroy();
+        }
+
+        private static TManager CreateManager<TManager>() where TManager : Component
+        {
+            return AssetResourcesManager.CreateEmptyGameObject(typeof(TManager).Name, null).AddComponent<TManager>();
         }
     }
 }

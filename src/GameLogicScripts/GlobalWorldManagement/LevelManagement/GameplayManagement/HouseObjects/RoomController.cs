@@ -6,6 +6,7 @@ using GameLogicScripts.GameDataManagement.TemplateSystem;
 using GameLogicScripts.GameDataManagement.TemplateSystem.Items.ItemBaseManagement;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.HouseObjects.SurfaceManagement;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.InteractiveObjects.FurnitureItems;
+using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.InteractiveObjects.InteriorPlacerItems;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.InteractiveObjects.WorldInteractive;
 using UnityEngine;
 
@@ -280,6 +281,11 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             _walls = GetComponentsInChildren<WallController>();
             _floors = GetComponentsInChildren<FloorController>();
             _ceilings = GetComponentsInChildren<CeilingController>();
+            foreach (InteriorPlacer placer in GetComponentsInChildren<InteriorPlacer>())
+            {
+                placer.SetParentRoom(this);
+            }
+
             foreach (WallController wall in _walls)
             {
                 wall.SetParentRoom(this);

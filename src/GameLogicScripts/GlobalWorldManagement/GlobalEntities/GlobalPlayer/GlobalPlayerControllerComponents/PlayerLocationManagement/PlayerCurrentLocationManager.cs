@@ -1,5 +1,6 @@
 using CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManagers;
 using GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer.GlobalPlayerControllerComponents.PlayerLocationManagement.RealtyManagement;
+using GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer.GlobalPlayerControllerComponents.PlayerLocationManagement.WorkManagement;
 
 namespace GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer.GlobalPlayerControllerComponents.PlayerLocationManagement
 {
@@ -11,6 +12,7 @@ namespace GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer.Glo
         public LocationType CurrentLocationType { get; private set; }
         public PlayerRealtyController PlayerRealtyController { get; private set; }
         public PlayerQuestManager PlayerQuestManager { get; private set; }
+        public PlayerWorkController PlayerWorkController { get; private set; }
 
         public void Initialize()
         {
@@ -18,6 +20,7 @@ namespace GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer.Glo
             PlayerRealtyController = new PlayerRealtyController();
             PlayerRealtyController.Initialize(new JSONObject(ReferencesManager.Instance.GetReference(ReferencesNames.RealtyHouses)));
             PlayerQuestManager = new PlayerQuestManager();
+            PlayerWorkController = new PlayerWorkController(this);
         }
     }
 }

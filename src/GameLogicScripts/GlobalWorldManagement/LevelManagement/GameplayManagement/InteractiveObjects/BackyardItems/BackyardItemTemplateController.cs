@@ -3,10 +3,8 @@ using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.EventBusCo
 using CoreScripts.DataManagement.GameUtilitiesManagement.HelpersAndExtensions;
 using CoreScripts.DataManagement.GameUtilitiesManagement.ShopManagement;
 using CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManagers;
-using CoreScripts.DataManagement.UIManagement;
 using CoreScripts.SoundManagement;
 using Firebase.Analytics;
-using NGUIScripts;
 using GameLogicScripts.GameDataManagement.TemplateSystem.Items.ItemBaseManagement;
 using GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer.GlobalPlayerControllerComponents.PlayerLocationManagement;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.GlobalWorldObjectsViews.PlayerView.PlayerItemControllers.ToolControllers;

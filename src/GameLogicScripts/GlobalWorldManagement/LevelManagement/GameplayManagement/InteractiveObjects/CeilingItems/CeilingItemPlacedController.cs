@@ -4,7 +4,6 @@ using CoreScripts.DataManagement.GameUtilitiesManagement.HelpersAndExtensions;
 using CoreScripts.DataManagement.GameUtilitiesManagement.HelpersAndExtensions.WorkWithFiles;
 using CoreScripts.DataManagement.GameUtilitiesManagement.ShopManagement;
 using CoreScripts.SoundManagement;
-using NGUIScripts;
 using GameLogicScripts.GameDataManagement.EventBusMessages;
 using GameLogicScripts.GameDataManagement.TemplateSystem.Items.ItemBaseManagement;
 using GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer.GlobalPlayerControllerComponents.PlayerLocationManagement;

@@ -4,10 +4,8 @@ using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.EventBusCo
 using CoreScripts.DataManagement.GameUtilitiesManagement.HelpersAndExtensions;
 using CoreScripts.DataManagement.GameUtilitiesManagement.ShopManagement;
 using CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManagers;
-using CoreScripts.DataManagement.UIManagement;
 using CoreScripts.SoundManagement;
 using Firebase.Analytics;
-using NGUIScripts;
 using GameLogicScripts.GameDataManagement.EventBusMessages;
 using GameLogicScripts.GameDataManagement.TemplateSystem.Items.ItemBaseManagement;
 using GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer.GlobalPlayerControllerComponents.PlayerLocationManagement;

@@ -178,7 +178,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             {
                 var message = (CeilingItemUpdateMessage)baseMessage;
 
-                if (message.UpdateType == CeilingItemUpdateType.Added)
+                if (message.UpdateType == CeilingItemUpdateType.Placed)
                 {
                     AddFurnitureItem(message.CeilingItemPlacedController);
                 }
@@ -188,7 +188,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
                 }
                 
                 // Marks the manager dirty for every ceiling-item update, including types other
-                // than Added and Removed.
+                // than Placed and Removed.
                 SetDirty(true);
             }
         }

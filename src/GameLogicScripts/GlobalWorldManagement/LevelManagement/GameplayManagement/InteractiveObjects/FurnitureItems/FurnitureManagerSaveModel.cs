@@ -1,4 +1,3 @@
-using CoreScripts.DataManagement.GameUtilitiesManagement.CollectionManagement;
 using JetBrains.Annotations;
 
 namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.InteractiveObjects.FurnitureItems

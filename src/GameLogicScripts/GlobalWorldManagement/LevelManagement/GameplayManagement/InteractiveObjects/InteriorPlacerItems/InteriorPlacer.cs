@@ -1,4 +1,3 @@
-using CoreScripts.DataManagement.GameUtilitiesManagement.CollectionManagement;
 using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.EventBusController;
 using CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManagers;
 using GameLogicScripts.GameDataManagement.TemplateSystem.Items.ItemBaseManagement;

@@ -110,7 +110,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             {
                 if (_freePlace)
                 {
-                    _currentPlacer.PlaceItemHere(SelectedItem, true);
+                    _currentPlacer.PlaceItemHere(SelectedItem, true, true);
                     
                     // Checked again after a free placement, so once the quest no longer needs the
                     // item, the next one is charged.
@@ -122,7 +122,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
                     // off-shift placement does.
                     if (HardCurrency.Instance.PayPrice(SelectedItem.BaseProperties.ShopPrice.Value))
                     {
-                        _currentPlacer.PlaceItemHere(SelectedItem);
+                        _currentPlacer.PlaceItemHere(SelectedItem, false, true);
                         
                         CoreScripts.SoundManagement.SoundManager.Instance.PlayGameFxForced("money");
                     }
@@ -132,7 +132,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             {
                 if (HardCurrency.Instance.PayPrice(SelectedItem.BaseProperties.ShopPrice.Value))
                 {
-                    _currentPlacer.PlaceItemHere(SelectedItem);
+                    _currentPlacer.PlaceItemHere(SelectedItem, false, true);
                 
                     CoreScripts.SoundManagement.SoundManager.Instance.PlayGameFxForced("money");
                 

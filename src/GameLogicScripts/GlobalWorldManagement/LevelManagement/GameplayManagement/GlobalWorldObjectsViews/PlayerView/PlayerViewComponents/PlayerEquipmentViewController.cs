@@ -1,16 +1,25 @@
+using System;
 using System.Collections.Generic;
 using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.EventBusController;
+using GameLogicScripts.GameDataManagement.TemplateSystem.Items.ItemBaseManagement;
 using GameLogicScripts.GameDataManagement.TemplateSystem.Items.ItemHolderManagement;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.GlobalWorldObjectsViews.PlayerView.PlayerItemControllers;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.GlobalWorldObjectsViews.PlayerView.PlayerItemControllers.ItemControllers;
+using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.InteractiveObjects.BackyardItems;
+using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.InteractiveObjects.CeilingItems;
+using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.InteractiveObjects.FurnitureItems;
+using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.InteractiveObjects.SurfacePlacingItems;
+using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.InteractiveObjects.WallFurnitureItems;
 using UnityEngine;
 
 namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.GlobalWorldObjectsViews.PlayerView.PlayerViewComponents
 {
     /// <summary>
-    /// The player's hands and what they hold: one item controller per in-hand prefab, the one of
-    /// the selected item active. InventoryEvents "SelectItem" (an ItemHolder) takes an item in
-    /// hand and "SelectEmptyHands" puts it away; the hands start empty.
+    /// The player's hands and what they hold: one item controller per in-hand or template prefab,
+    /// the one of the selected item active. InventoryEvents "SelectItem" (an ItemHolder) takes an
+    /// item in hand and "SelectEmptyHands" puts it away; the hands start empty. A placed item
+    /// picked up to move (CustomItemControllerEvents "Move…") is held by its template until it is
+    /// put down; choosing another item first puts it back where it was.
     /// </summary>
     public class PlayerEquipmentViewController : MonoBehaviour, ISubscriber
     {
@@ -22,10 +31,19 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             { "PuttyKnifeTool", new PuttyKnifeItemController() },
             { "WallpaperTool", new WallpaperItemController() },
             { "TileTool", new TileItemController() },
-            { "VacuumCleanerTool", new VacuumCleanerItemController() }
+            { "VacuumCleanerTool", new VacuumCleanerItemController() },
+            { "SaleTerminalTool", new SaleTerminalItemController() },
+            { "SurfacePlacingItemTemplate", new SurfacePlacingItemController() },
+            { "FurnitureItemTemplate", new FurnitureItemController() },
+            { "WallFurnitureItemTemplate", new WallFurnitureItemController() },
+            { "CeilingItemTemplate", new CeilingItemController() },
+            { "InteriorPlacerItemTemplate", new InteriorPlacerItemController() },
+            { "BackyardItemTemplate", new BackyardItemController() }
         };
 
         private BaseItemController _activeItemController;
+
+        private Action _cancelMove;
 
         public void Initialize()
         {
@@ -36,6 +54,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             }
 
             EventBus.Instance.Subscribe(Topic.InventoryEvents, this);
+            EventBus.Instance.Subscribe(Topic.CustomItemControllerEvents, this);
             SelectEmptyHands();
         }
 
@@ -47,6 +66,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
         public void ManualDestroy()
         {
             EventBus.Instance.Unsubscribe(Topic.InventoryEvents, this);
+            EventBus.Instance.Unsubscribe(Topic.CustomItemControllerEvents, this);
             _activeItemController?.Deactivate();
             _activeItemController = null;
             foreach (var itemController in _itemControllers.Values)
@@ -57,14 +77,46 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
 
         public void ReceiveMessage(BaseEventBusMessage baseMessage)
         {
-            if (baseMessage.MessageName == "SelectEmptyHands")
+            switch (baseMessage.MessageName)
             {
-                SelectEmptyHands();
+                case "SelectEmptyHands":
+                    SelectEmptyHands();
+                    break;
+                case "SelectItem":
+                    SelectItem((ItemHolder) baseMessage.CustomData);
+                    break;
+                case "MoveFurniture":
+                    var furniture = (FurnitureItemPlacedController) baseMessage.CustomData;
+                    StartMove<FurnitureItemController>(furniture.MainItem, furniture.CancelMove).Template.SetMoveFurnitureData(furniture);
+                    break;
+                case "MoveCeilingItem":
+                    var ceilingItem = (CeilingItemPlacedController) baseMessage.CustomData;
+                    StartMove<CeilingItemController>(ceilingItem.MainItem, ceilingItem.CancelMove).Template.SetMoveCeilingItemData(ceilingItem);
+                    break;
+                case "MoveBackyardItem":
+                    var backyardItem = (BackyardItemPlacedController) baseMessage.CustomData;
+                    StartMove<BackyardItemController>(backyardItem.MainItem, backyardItem.CancelMove).Template.SetMoveBackyardItemData(backyardItem);
+                    break;
+                case "MoveWallFurniture":
+                    var wallFurniture = (WallFurnitureItemPlacedController) baseMessage.CustomData;
+                    StartMove<WallFurnitureItemController>(wallFurniture.MainItem, wallFurniture.CancelMove).WallFurnitureItemTemplateController.SetMoveFurnitureData(wallFurniture);
+                    break;
+                case "MoveSurfacePlacingItem":
+                    var surfaceItem = (SurfacePlacingItemPlacedController) baseMessage.CustomData;
+                    StartMove<SurfacePlacingItemController>(surfaceItem.MainItem, surfaceItem.CancelMove).SurfacePlacingItemTemplateController.SetMoveSurfacePlacingData(surfaceItem);
+                    break;
             }
-            else if (baseMessage.MessageName == "SelectItem")
-            {
-                SelectItem((ItemHolder) baseMessage.CustomData);
-            }
+        }
+
+        /// <summary>
+        /// Takes the moved item's template in hand; cancelMove puts the item back if another item
+        /// is chosen before it is put down.
+        /// </summary>
+        private TItemController StartMove<TItemController>(ItemBase item, Action cancelMove) where TItemController : BaseItemController
+        {
+            SelectItem(ItemHolderFactory.Instance.GetItem(item.Names[0], 1));
+            _cancelMove = cancelMove;
+            return (TItemController) _activeItemController;
         }
 
         private void SelectEmptyHands()
@@ -84,6 +136,8 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
                 return;
             }
 
+            _cancelMove?.Invoke();
+            _cancelMove = null;
             _activeItemController?.Deactivate();
             _activeItemController = itemController;
             _activeItemController.Activate(itemHolder);

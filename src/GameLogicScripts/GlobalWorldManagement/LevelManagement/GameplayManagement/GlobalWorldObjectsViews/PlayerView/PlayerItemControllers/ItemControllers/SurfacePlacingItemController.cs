@@ -1,5 +1,3 @@
-using CoreScripts.DataManagement.GameUtilitiesManagement.BaseClasses;
-using CoreScripts.DataManagement.GameUtilitiesManagement.Constants;
 using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.EventBusController;
 using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.UiEvents;
 using CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManagers;
@@ -18,7 +16,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
     /// </summary>
     public class SurfacePlacingItemController : BaseItemController, ISubscriber
     {
-        protected SurfacePlacingItemTemplateController SurfacePlacingItemTemplateController;
+        public SurfacePlacingItemTemplateController SurfacePlacingItemTemplateController;
 
         protected BaseSurfacePlacingItemState IdleState;
 

@@ -14,7 +14,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
     /// </summary>
     public class WallFurnitureItemController : BaseItemController, ISubscriber
     {
-        protected WallFurnitureItemTemplateController WallFurnitureItemTemplateController;
+        public WallFurnitureItemTemplateController WallFurnitureItemTemplateController;
 
         protected BaseWallPlacedItemState IdleState;
 

@@ -1,0 +1,9 @@
+namespace GameLogicScripts.GameDataManagement.EventBusMessages
+{
+    public enum CeilingItemUpdateType
+    {
+        Placed,
+        Moved,
+        Removed
+    }
+}

@@ -1,0 +1,9 @@
+namespace GameLogicScripts.GameDataManagement.EventBusMessages
+{
+    public enum WallFurnitureUpdateType
+    {
+        Placed,
+        Moved,
+        Removed
+    }
+}
