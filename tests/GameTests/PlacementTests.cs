@@ -149,7 +149,7 @@ namespace GameTests
         }
 
         [Fact]
-        public void Move_APlacedItemHeldWithEmptyHands_GoesWhereItIsPutDown_ForFree_AndIsSavedThere()
+        public void Move_APlacedItemHeldWithEmptyHands_GoesWhereItIsPutDown_ForFree_AndIsSavedThere_OrBackIfAnotherItemIsChosen()
         {
             BootIntoClearedHouse();
             FurnitureItemPlacedController sofa = Placed<FurnitureItemPlacedController>("sofa");
@@ -157,6 +157,11 @@ namespace GameTests
             int money = HardCurrency.Instance.Amount;
 
             Aim(new Vector3(0f, 1.7f, 0f), new Vector3(0f, 0.3f, 1.5f));
+            Hold(1.5f);
+            Assert.Equal(2, sofa.gameObject.layer);
+            Select("mop");
+            Assert.Equal((0, 2), (sofa.gameObject.layer, sofa.InteractiveType));
+            Select("empty_hands");
             Hold(1.5f);
             Assert.NotNull(Object.FindObjectOfType<FurnitureItemTemplateController>());
             Aim(TableSpot.Eye, TableSpot.Target);
