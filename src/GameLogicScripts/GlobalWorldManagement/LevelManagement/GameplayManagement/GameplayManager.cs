@@ -34,9 +34,9 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
         private InteriorPlacerItemsManager _interiorPlacerItemsManager;
 
         /// <summary>
-        /// The house is restored, or built from its template on the first visit, once the player
-        /// is in the level; the item managers listen before that, so the furniture the rooms put
-        /// in is theirs, and restore their items after it, into its rooms. Then the test
+        /// Once the player is in the level, the house is restored, or built from its template on
+        /// the first visit. The item managers listen before that, so the furniture the rooms start
+        /// with is theirs, and restore their own items after it, into its rooms. Then the test
         /// configuration's items are given.
         /// </summary>
         public void Initialize()
