@@ -174,6 +174,11 @@ public class JSONObject
         return builder.ToString();
     }
 
+    public string ToString(bool pretty)
+    {
+        return pretty ? JsonSerializer.Serialize(JsonDocument.Parse(ToString()).RootElement, new JsonSerializerOptions { WriteIndented = true }) : ToString();
+    }
+
     private static JSONObject CreateString(string value)
     {
         return value == null ? new JSONObject() : new JSONObject { type = Type.STRING, str = value };

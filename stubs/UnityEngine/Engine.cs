@@ -91,8 +91,9 @@ namespace UnityEngine
             RunMessage(m => m.Update);
             CoroutineScheduler.RunPass(false);
             RunMessage(m => m.LateUpdate);
-            CoroutineScheduler.RunPass(true);
+            // As in Unity, objects are destroyed after the frame's updates and before its end.
             ProcessDestroys();
+            CoroutineScheduler.RunPass(true);
         }
 
         public static void Run(float seconds, float deltaTime = 1f / 30f)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's API: renderers, mesh filter, camera, light and animator as plain components that keep their values.
+// Stand-in for Unity's API: renderers, mesh filter, camera, light, particle system and animator as plain components that keep their values.
 using System;
 using System.Collections.Generic;
 
@@ -129,6 +129,24 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
+    }
+
+    /// <summary>
+    /// Emits nothing: it keeps whether it is playing.
+    /// </summary>
+    public class ParticleSystem : Component
+    {
+        public bool isStopped { get; private set; } = true;
+
+        public void Play()
+        {
+            isStopped = false;
+        }
+
+        public void Stop()
+        {
+            isStopped = true;
+        }
     }
 
     /// <summary>

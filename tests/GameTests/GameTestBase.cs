@@ -66,14 +66,18 @@ namespace GameTests
         protected T Part<T>(string path) where T : Component => Level.transform.Find(path).GetComponent<T>();
 
         /// <summary>
-        /// Boots into the home level with the test house put into the scene as it loads; rename
-        /// gives a room another id on this visit.
+        /// Boots into the home level with the test house put into the scene as it loads, and the
+        /// test yard beside it if asked; rename gives a room another id on this visit.
         /// </summary>
-        protected HouseManager BootIntoHouse(string renameBathroomTo = null)
+        protected HouseManager BootIntoHouse(string renameBathroomTo = null, bool withYard = false)
         {
             SceneManager.sceneLoaded += (scene, mode) =>
             {
                 Level = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Levels/HomeLevel"), null, true);
+                if (withYard)
+                {
+                    UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Levels/Yard"), null, true);
+                }
                 if (renameBathroomTo != null)
                 {
                     Level.transform.Find("Bathroom").GetComponent<RoomController>().UniqueId = renameBathroomTo;
@@ -94,6 +98,12 @@ namespace GameTests
             Player.CachedTransform.position = eye - new Vector3(0f, 1.7f, 0f);
             Player.PlayerCameraFxController.PlayerCamera.transform.forward = target - eye;
             Engine.Run(0.6f);
+        }
+
+        protected static void AimDownAt(Component target)
+        {
+            Vector3 position = target.transform.position;
+            Aim(position + new Vector3(0f, 1.5f, -0.3f), position);
         }
 
         /// <summary>

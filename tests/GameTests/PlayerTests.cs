@@ -70,12 +70,6 @@ namespace GameTests
         /// <summary>
         /// Aims down at an object on the floor from just beside it.
         /// </summary>
-        private static void AimDownAt(Component target)
-        {
-            Vector3 position = target.transform.position;
-            Aim(position + new Vector3(0f, 1.5f, -0.3f), position);
-        }
-
         private static float Yaw(Transform transform) => (transform.localEulerAngles.y + 180f) % 360f - 180f;
 
         private string LastHint => (string) _uiEvents.Last(e => e.MessageName == "ShowInteractionHint").CustomData;

@@ -7,6 +7,7 @@ using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.
 using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.InteractiveObjects.InteriorPlacerItems;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.InteractiveObjects.SurfacePlacingItems;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.InteractiveObjects.WallFurnitureItems;
+using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.OutsideSpace;
 using UnityEngine;
 
 namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement
@@ -27,6 +28,11 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
         /// </summary>
         public HouseManager HouseManager { get; private set; }
 
+        /// <summary>
+        /// The level's yard: its lawn and outside space.
+        /// </summary>
+        public EnvironmentManager EnvironmentManager { get; private set; }
+
         private FurnitureItemsManager _furnitureItemsManager;
         private WallFurnitureItemsManager _wallFurnitureItemsManager;
         private CeilingItemsManager _ceilingItemsManager;
@@ -36,8 +42,8 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
         /// <summary>
         /// Once the player is in the level, the house is restored, or built from its template on
         /// the first visit. The item managers listen before that, so the furniture the rooms start
-        /// with is theirs, and restore their own items after it, into its rooms. Then the test
-        /// configuration's items are given.
+        /// with is theirs, and restore their own items after it, into its rooms. The yard comes
+        /// last. Then the test configuration's items are given.
         /// </summary>
         public void Initialize()
         {
@@ -56,6 +62,8 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             _surfacePlacingItemsManager.Initialize();
             _interiorPlacerItemsManager = CreateManager<InteriorPlacerItemsManager>();
             _interiorPlacerItemsManager.Initialize();
+            EnvironmentManager = new EnvironmentManager();
+            EnvironmentManager.Initialize();
 
             HouseManager.RestoreFromSaveData();
             _furnitureItemsManager.RestoreFromSaveData();
@@ -63,12 +71,14 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             _ceilingItemsManager.RestoreFromSaveData();
             _surfacePlacingItemsManager.RestoreFromSaveData();
             _interiorPlacerItemsManager.RestoreFromSaveData();
+            EnvironmentManager.RestoreFromSaveData();
 
             GameManager.Instance.DataManager.GameTestingDataManager.EnableIfNeeded();
         }
 
         public void ManualUpdate(float deltaTime)
         {
+            EnvironmentManager.ManualUpdate(deltaTime);
         }
 
         public void ManualDestroy()
@@ -78,6 +88,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             _ceilingItemsManager.ManualDestroy();
             _surfacePlacingItemsManager.ManualDestroy();
             _interiorPlacerItemsManager.ManualDestroy();
+            EnvironmentManager.ManualDestroy();
             HouseManager.ManualDestroy();
             Player.ManualDestroy();
         }

@@ -6,7 +6,6 @@ using CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManagers;
 using CoreScripts.DataManagement.SaveLoadManagement;
 using CoreScripts.DataManagement.SaveLoadManagement.SaveSystem;
 using DG.Tweening;
-using GameLogicScripts.GlobalWorldManagement.Utils.PhysX;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
@@ -264,10 +263,10 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             {
                 for (int dz = 0; dz < 3; dz++)
                 {
-                    // The index is x * depth + z. An overflowing z lands in the next column, and
-                    // only the overall bound is checked.
+                    // The index is x * depth + z. A z past the last row is skipped, or it would
+                    // land in the next column.
                     int index = (x + dx) * depth + (z + dz);
-                    if (index < _grassTiles.Length)
+                    if (z + dz < depth && index < _grassTiles.Length)
                     {
                         byte state = _grassStates[index];
                         if (state == Overgrown)
@@ -311,7 +310,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
                 for (int dz = 0; dz < 3; dz++)
                 {
                     int index = (x + dx) * depth + (z + dz);
-                    if (index < _grassTiles.Length)
+                    if (z + dz < depth && index < _grassTiles.Length)
                     {
                         byte state = _grassStates[index];
                         // Only bare tiles grow, and they grow straight to the mowed state.

@@ -33,6 +33,8 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             { "TileTool", new TileItemController() },
             { "VacuumCleanerTool", new VacuumCleanerItemController() },
             { "SaleTerminalTool", new SaleTerminalItemController() },
+            { "RakeTool", new RakeItemController() },
+            { "GrassTrimmerTool", new GrassTrimmerItemController() },
             { "SurfacePlacingItemTemplate", new SurfacePlacingItemController() },
             { "FurnitureItemTemplate", new FurnitureItemController() },
             { "WallFurnitureItemTemplate", new WallFurnitureItemController() },

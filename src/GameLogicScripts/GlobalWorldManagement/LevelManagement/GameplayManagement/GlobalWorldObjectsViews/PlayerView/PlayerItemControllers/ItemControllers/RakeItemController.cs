@@ -1,10 +1,7 @@
-using CoreScripts.DataManagement.GameUtilitiesManagement.BaseClasses;
-using CoreScripts.DataManagement.GameUtilitiesManagement.Constants;
 using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.EventBusController;
 using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.UiEvents;
 using CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManagers;
 using CoreScripts.SoundManagement;
-using CoreScripts.VibrationManagement;
 using GameLogicScripts.GameDataManagement.CommonGameUi.ConcreteUiEvents;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.GlobalWorldObjectsViews.PlayerView.PlayerItemControllers.ItemControllers.ActionFSM.ItemControllerFsm;
 using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.GlobalWorldObjectsViews.PlayerView.PlayerItemControllers.ToolControllers;
@@ -123,7 +120,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
 
         private void PushModelToPull()
         {
-            PoolController.Push(SelectedItem.Item.PrefabsProperties.InHandPrefab, RakeToolController);
+            PoolController.Push(SelectedItem.Item.PrefabsProperties.InHandPrefab, RakeToolController, false);
             RakeToolController = null;
         }
         
