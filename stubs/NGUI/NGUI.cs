@@ -15,10 +15,25 @@ public class UIWidget : MonoBehaviour
         set { mColor = value; }
     }
 
+    [SerializeField] protected int mWidth = 100;
+    [SerializeField] protected int mHeight = 100;
+
     public float alpha
     {
         get { return mColor.a; }
         set { mColor.a = value; }
+    }
+
+    public int width
+    {
+        get { return mWidth; }
+        set { mWidth = value; }
+    }
+
+    public int height
+    {
+        get { return mHeight; }
+        set { mHeight = value; }
     }
 }
 

@@ -67,6 +67,8 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) => _properties[name] = value;
 
+        public float GetFloat(string name) => _properties.TryGetValue(name, out object v) ? (float)v : 0f;
+
         public void SetColor(string name, Color value) => _properties[name] = value;
 
         public void SetTexture(string name, Texture value) => _properties[name] = value;

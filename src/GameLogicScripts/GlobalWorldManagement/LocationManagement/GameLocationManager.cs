@@ -10,7 +10,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LocationManagement
     public class GameLocationManager
     {
         public Dictionary<string, GameLocation> GameLocations { get; private set; }
-        public GameLocation CurrentLocation { get; private set; }
+        public GameLocation CurrentLocation { get; set; }
 
         public void Initialize(JSONObject json)
         {

@@ -10,5 +10,7 @@ namespace CoreScripts.DataManagement.ResourcesManagement.ConcreteResourcesManage
         public const string HardCurrency = "HardCurrency";
         public const string Items = "Items";
         public const string RealtyHouses = "RealtyHouses";
+        public const string WorkLocations = "WorkLocations";
+        public const string WorkQuests = "WorkQuests";
     }
 }

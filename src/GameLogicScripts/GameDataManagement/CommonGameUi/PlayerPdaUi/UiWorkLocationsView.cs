@@ -2,7 +2,7 @@ using CoreScripts.DisplayManagement.UiManagement.UiBaseControllers.WidgetsUi;
 using GameLogicScripts.GameDataManagement.CommonGameUi.PlayerPdaUi.CurrentWorkUi;
 using GameLogicScripts.GameDataManagement.CommonGameUi.UiHelpScripts;
 using GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer.GlobalPlayerControllerComponents.PlayerLocationManagement.WorkManagement;
-using GameLogicScripts.GlobalWorldManagement.GlobalWorldController;
+using GameLogicScripts.GlobalWorldManagement;
 using UnityEngine;
 
 namespace GameLogicScripts.GameDataManagement.CommonGameUi.PlayerPdaUi

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GameLogicScripts.GameDataManagement.CommonGameUi.UiHelpScripts;
-using GameLogicScripts.GameDataManagement.CommonGameUi.UiHelpScripts.PageSelector;
 using GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer.GlobalPlayerControllerComponents.PlayerLocationManagement.RealtyManagement;
 using GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer.GlobalPlayerControllerComponents.PlayerLocationManagement.WorkManagement;
 using UnityEngine;

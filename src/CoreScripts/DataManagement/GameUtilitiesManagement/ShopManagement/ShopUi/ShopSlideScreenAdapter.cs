@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.EventBusController;
 using GameLogicScripts.GameDataManagement.CommonGameUi.UiHelpScripts;
-using GameLogicScripts.GameDataManagement.CommonGameUi.UiHelpScripts.PageSelector;
 using GameLogicScripts.GameDataManagement.TemplateSystem.Items.ItemBaseManagement;
 using GameLogicScripts.GameDataManagement.TemplateSystem.Items.ItemHolderManagement;
-using GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalNpc.GlobalNpcControllerComponents.DialogueSystem;
 using UnityEngine;
 
 namespace CoreScripts.DataManagement.GameUtilitiesManagement.ShopManagement.ShopUi

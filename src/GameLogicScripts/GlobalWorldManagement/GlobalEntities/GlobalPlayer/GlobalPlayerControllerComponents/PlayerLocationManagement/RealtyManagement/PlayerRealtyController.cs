@@ -23,6 +23,11 @@ namespace GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer.Glo
             _currentHouseName = json.GetStringField("current_house");
         }
 
+        public List<RealtyHouseController> GetAllHouses()
+        {
+            return new List<RealtyHouseController>(_houses.Values);
+        }
+
         /// <summary>
         /// Null when the player lives in none of the houses.
         /// </summary>

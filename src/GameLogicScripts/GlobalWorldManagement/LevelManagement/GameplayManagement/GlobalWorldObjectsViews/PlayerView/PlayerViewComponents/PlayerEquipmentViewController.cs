@@ -35,6 +35,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             { "SaleTerminalTool", new SaleTerminalItemController() },
             { "RakeTool", new RakeItemController() },
             { "GrassTrimmerTool", new GrassTrimmerItemController() },
+            { "PlayerPdaTool", new PlayerPdaItemController() },
             { "SurfacePlacingItemTemplate", new SurfacePlacingItemController() },
             { "FurnitureItemTemplate", new FurnitureItemController() },
             { "WallFurnitureItemTemplate", new WallFurnitureItemController() },
