@@ -90,6 +90,17 @@ namespace GameTests
         }
 
         [Fact]
+        public void AtWork_TheLawnStartsMowed_AndTheYardGetsNoGarbage()
+        {
+            BootIntoHouse(withYard: true);
+            GlobalWorldController.Instance.EntityManager.PlayerController.CurrentLocationManager.PlayerWorkController.GetAllWorkLocations()[0].GoToWorkLocation();
+            Engine.Run(7f);
+            Assert.Equal("old_flat", GlobalWorldController.Instance.GetCurrentPlayerLocation().Name);
+            Assert.All(GrassStates, state => Assert.Equal(Normal, state));
+            Assert.Empty(YardGarbage);
+        }
+
+        [Fact]
         public void SaveAndRestore_TheLawnGarbageAndBackyardItemsComeBack_AndALawnSaveOfAnotherSizeFallsBackToTheDefault()
         {
             BootIntoYard();
