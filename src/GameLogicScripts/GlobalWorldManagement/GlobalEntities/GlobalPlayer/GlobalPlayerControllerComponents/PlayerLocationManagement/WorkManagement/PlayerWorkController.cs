@@ -40,11 +40,11 @@ namespace GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer.Glo
         }
 
         /// <summary>
-        /// Null while the player is not at work.
+        /// Null until the player goes to work.
         /// </summary>
         public WorkLocationController GetCurrentWorkLocation()
         {
-            return IsOnWorkNow() ? _currentWorkLocation : null;
+            return _currentWorkLocation;
         }
 
         /// <summary>
