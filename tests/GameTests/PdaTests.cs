@@ -53,7 +53,9 @@ namespace GameTests
         /// </summary>
         private static void PlaceTable()
         {
-            LevelManager.Instance.GameplayManager.HouseManager.GetRoom("living_room").RemoveAllGarbage();
+            RoomController livingRoom = LevelManager.Instance.GameplayManager.HouseManager.GetRoom("living_room");
+            livingRoom.RemoveAllGarbage();
+            livingRoom.ClearAllDirtySpotsAndWallHoles();
             Aim(TableSpot.Eye, TableSpot.Target);
             Player.PlayerControls.StartUse();
             Engine.Step();

@@ -133,18 +133,23 @@ namespace GameTests
         public void Garbage_PickingItUpRemovesItFromTheSave_AndLeavesBareGroundThere()
         {
             BootIntoYard();
-            GarbageInteractive garbage = YardGarbage[0];
-            int tile = Tile(garbage.transform.position);
+            // The piece farthest from the others, so that some lawn is blocked by it alone.
+            GarbageInteractive garbage = YardGarbage.OrderBy(piece => YardGarbage.Where(other => other != piece)
+                .Min(other => (other.transform.position - piece.transform.position).magnitude)).Last();
+            byte[] before = GrassStates.ToArray();
             Yard.OutsideSpaceManager.SetDirty(false);
             AimDownAt(garbage);
             Hold(2.5f);
-            Engine.Run(0.1f);
+            // The lawn's update runs in slices of a few milliseconds over the next frames.
+            Engine.Run(1f);
 
             Assert.True(garbage == null);
             Assert.Equal(2, Yard.OutsideSpaceManager.GetGarbageCount());
             Assert.Equal(2, Yard.OutsideSpaceManager.GetSaveData().Split("prefab_name").Length - 1);
             Assert.True(Yard.OutsideSpaceManager.IsDirty());
-            Assert.Equal(Bare, GrassStates[tile]);
+            int[] changed = Enumerable.Range(0, 100).Where(tile => GrassStates[tile] != before[tile]).ToArray();
+            Assert.NotEmpty(changed);
+            Assert.All(changed, tile => Assert.Equal((Blocked, Bare), (before[tile], GrassStates[tile])));
         }
 
         [Fact]
@@ -178,7 +183,7 @@ namespace GameTests
             BootIntoYard();
             Vector3 spot = Vector3.Scale(YardGarbage[0].transform.position, new Vector3(1f, 0f, 1f));
             Array.ForEach(YardGarbage, garbage => garbage.FinishInteract());
-            Engine.Run(0.1f);
+            Engine.Run(1f);
             Assert.Equal(Bare, GrassStates[Tile(spot)]);
             Yard.GrassManager.SetDirty(false);
 
@@ -228,7 +233,7 @@ namespace GameTests
             // ceil(3 × 2.6)
             Assert.Equal(8, PlayerRealtyHelper.GetPriceToRemoveGarbageOnBackyard());
             PlayerRealtyHelper.RemoveGarbageOnBackyard();
-            Engine.Run(0.1f);
+            Engine.Run(1f);
             Assert.Empty(YardGarbage);
             Assert.False(PlayerRealtyHelper.CanRemoveGarbageOnBackyard());
 
