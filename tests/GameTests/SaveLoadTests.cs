@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.EventBusController;
 using CoreScripts.DataManagement.GameUtilitiesManagement.ShopManagement;
 using CoreScripts.DataManagement.SaveLoadManagement;
@@ -73,6 +74,23 @@ namespace GameTests
             Assert.Equal(0, skills.Saves);
             Assert.Equal("", saver.CommonComponentSaver.GetCommonComponent(skills));
             Assert.Equal(750, new JSONObject(FileReadWriteSaveHelper.Instance.ReadSync("hard_currency", Pass))["amount"].i);
+        }
+
+        [Fact]
+        public void SaveGameSync_IsNotOverwrittenByAnOlderBackgroundSaveOfTheSameModule()
+        {
+            BootIntoLevel();
+            HardCurrency.Instance.AddAmount(40);
+            Assert.True(HardCurrency.Instance.PayPrice(100, true));
+            Publish("SaveGameSync");
+            for (int frame = 0; frame < 20; frame++)
+            {
+                Thread.Sleep(10);
+                Engine.Step(0f);
+            }
+
+            Restart();
+            Assert.Equal(940, HardCurrency.Instance.Amount);
         }
 
         [Fact]

@@ -98,7 +98,9 @@ namespace CoreScripts.DataManagement.SaveLoadManagement
             }
 
             /// <summary>
-            /// Drops every queued save and only requests cancellation of the running one.
+            /// Drops every queued save and only requests cancellation of the running one. The
+            /// encryption does not look at it: the running save is still written, unless WriteSync
+            /// drops the module first.
             /// </summary>
             public void CancelAndClearQueue()
             {
@@ -108,6 +110,11 @@ namespace CoreScripts.DataManagement.SaveLoadManagement
                 }
 
                 _queueToSave.Clear();
+            }
+
+            public bool IsRunBy(object worker)
+            {
+                return _encryptBackgroundWorker == worker;
             }
         }
 
@@ -164,8 +171,8 @@ namespace CoreScripts.DataManagement.SaveLoadManagement
         }
 
         /// <summary>
-        /// A worker is created lazily for each module name on its first save and is reused for all
-        /// later saves of that module.
+        /// A worker is created lazily for each module name on its first save and is reused for the
+        /// later saves of that module until WriteSync drops it.
         /// </summary>
         public void StartSaveJob(string moduleName, string rawJson, string filePass)
         {
@@ -196,10 +203,12 @@ namespace CoreScripts.DataManagement.SaveLoadManagement
         }
 
         /// <summary>
-        /// Encrypts and writes on the calling thread and blocks until the file is written.
+        /// Encrypts and writes on the calling thread and blocks until the file is written. The
+        /// module's worker is dropped, so no background save started before is written after it.
         /// </summary>
         public void WriteSync(string moduleName, string rawJson, string filePass)
         {
+            _saveModules.Remove(moduleName);
             SaveToFile(GetFullPath(moduleName), AES.Encrypt(rawJson, filePass));
         }
         
@@ -257,18 +266,19 @@ namespace CoreScripts.DataManagement.SaveLoadManagement
         }
         
         /// <summary>
-        /// The file is written and the queue advanced only after a successful run. After an error
-        /// or cancellation, nothing is written and the next queued save is not started.
+        /// The file is written and the queue advanced only after a successful run of the module's
+        /// current worker. After an error, or once WriteSync has dropped the worker (it wrote newer
+        /// data), nothing is written and no queued save is started.
         /// </summary>
         private void EncryptCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             if (e.Error == null && !e.Cancelled)
             {
                 SaveData data = (SaveData) e.Result;
-                SaveToFile(data.PathToModule, data.EncryptedData);
-                if (_saveModules.ContainsKey(data.ModuleName))
+                if (_saveModules.TryGetValue(data.ModuleName, out SaveModule module) && module.IsRunBy(sender))
                 {
-                    _saveModules[data.ModuleName].CheckNextItemInQueue();
+                    SaveToFile(data.PathToModule, data.EncryptedData);
+                    module.CheckNextItemInQueue();
                 }
             }
         }

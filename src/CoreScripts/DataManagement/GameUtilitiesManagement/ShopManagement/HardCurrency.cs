@@ -61,7 +61,8 @@ namespace CoreScripts.DataManagement.GameUtilitiesManagement.ShopManagement
         }
 
         /// <summary>
-        /// A synchronous save drops the queued background saves first, as the savers do.
+        /// A synchronous save drops the queued background saves first, as the savers do, and no
+        /// older background save is written after it.
         /// </summary>
         public void SaveData(bool sync = false)
         {
