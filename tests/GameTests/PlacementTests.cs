@@ -111,6 +111,21 @@ namespace GameTests
         }
 
         [Fact]
+        public void Place_ATemplateFromThePoolChecksTheAimedSurfaceAfreshForTheNextItem()
+        {
+            BootIntoClearedHouse();
+            (Vector3 Eye, Vector3 Target) besidePot = (PotSpot.Eye, PotSpot.Target + new Vector3(0.5f, 0f, 0f));
+            PlaceItem<SurfacePlacingItemTemplateController>("flower_pot", PotSpot);
+            Aim(besidePot.Eye, besidePot.Target);
+            PlaceItem<SurfacePlacingItemTemplateController>("paint_bucket_white", besidePot);
+            Assert.Equal("living_room", Placed<SurfacePlacingItemPlacedController>("paint_bucket_white").ParentRoomController.UniqueId);
+
+            PlaceItem<BackyardItemTemplateController>("garden_path", BenchSpot);
+            PlaceItem<BackyardItemTemplateController>("garden_bench", BenchSpot);
+            Assert.True(Placed<BackyardItemPlacedController>("garden_bench").transform.position.y > 0.03f);
+        }
+
+        [Fact]
         public void Place_NotWhereTheTemplateIsRed_NorWithoutTheMoney()
         {
             BootIntoClearedHouse();

@@ -71,6 +71,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             _angle = 0f;
             _canPlace = false;
             _freePlace = false;
+            _lastCheckedGameObject = null;
             _workMode = GlobalWorldController.Instance.EntityManager.PlayerController.CurrentLocationManager.PlayerWorkController
                 .IsOnWorkNow();
             _playerQuestManager = GlobalWorldController.Instance.EntityManager.PlayerController.CurrentLocationManager.PlayerQuestManager;
@@ -323,7 +324,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
         /// <summary>
         /// The result is cached per last hit object so GetComponent calls are skipped while the ray
         /// stays on one object. The cache is keyed only on the object, not on the selected item,
-        /// and is never reset here.
+        /// so it is reset when the template is taken from the pool for the next item.
         /// </summary>
         private bool IsRightSurface(GameObject go)
         {
