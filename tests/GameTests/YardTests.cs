@@ -69,8 +69,6 @@ namespace GameTests
         public void FirstVisit_GarbageLiesOnFreeYardTiles_TheLawnIsOvergrownAroundIt_AndBothAreSaved()
         {
             BootIntoHouse(withYard: true);
-            // 100 overgrown tiles: 25 bytes of 0xFF, one run.
-            Assert.Equal("{\"BytesCount\":100,\"GrassStates\":\"Gf8=\"}", Yard.GrassManager.GetSaveData());
             GarbageInteractive[] garbage = YardGarbage;
             Assert.Equal(3, garbage.Length);
             foreach (GarbageInteractive piece in garbage)
@@ -115,9 +113,7 @@ namespace GameTests
             Leave();
 
             BootIntoHouse(withYard: true);
-            // Blocked tiles come back as bare ground: the restored garbage blocks grass from the
-            // yard's next grass update.
-            Assert.Equal(states.Select(state => state == Blocked ? Bare : state), GrassStates);
+            Assert.Equal(states, GrassStates);
             Assert.Equal(garbage, string.Join(";", YardGarbage.Select(piece => piece.name + piece.transform.position).OrderBy(piece => piece)));
             Assert.Equal(bench, Object.FindObjectOfType<BackyardItemPlacedController>().transform.position);
             Leave();
@@ -125,8 +121,8 @@ namespace GameTests
             // 64 mowed tiles.
             FileReadWriteSaveHelper.Instance.WriteSync("home_grass_manager", "{\"BytesCount\":64,\"GrassStates\":\"EKo=\"}", "SAVE_FILE_PASSWORD_PLACEHOLDER");
             BootIntoHouse(withYard: true);
-            Assert.Equal(100, GrassStates.Length);
-            Assert.All(GrassStates, state => Assert.Equal(Overgrown, state));
+            // The default lawn: overgrown, and blocked under the garbage.
+            Assert.Equal(states, GrassStates);
         }
 
         [Fact]

@@ -4,7 +4,8 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
 {
     /// <summary>
     /// The level's yard: its lawn and its outside space are scene content, and either may be
-    /// missing from a level. The lawn comes first, since the outside space refreshes it.
+    /// missing from a level. The lawn initializes first, since the outside space refreshes it, and
+    /// restores last, so that its full tile check sees the restored garbage blocking it.
     /// </summary>
     public class EnvironmentManager
     {
@@ -27,13 +28,13 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
 
         public void RestoreFromSaveData()
         {
-            if (GrassManager != null)
-            {
-                GrassManager.RestoreFromSaveData();
-            }
             if (OutsideSpaceManager != null)
             {
                 OutsideSpaceManager.RestoreFromSaveData();
+            }
+            if (GrassManager != null)
+            {
+                GrassManager.RestoreFromSaveData();
             }
         }
 
