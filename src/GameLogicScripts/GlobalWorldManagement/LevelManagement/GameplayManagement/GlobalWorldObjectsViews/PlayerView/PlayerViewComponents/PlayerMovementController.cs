@@ -3,7 +3,7 @@ using UnityEngine;
 namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.GlobalWorldObjectsViews.PlayerView.PlayerViewComponents
 {
     /// <summary>
-    /// Moves the player view; LockState MovementLock holds it in place.
+    /// The player view's movement part: it keeps the lock state the view sets and moves nothing.
     /// </summary>
     public class PlayerMovementController : MonoBehaviour
     {

@@ -3,7 +3,7 @@ using GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagement.
 namespace GameLogicScripts.GlobalWorldManagement.GlobalEntities.GlobalPlayer.GlobalPlayerControllerComponents.PlayerLocationManagement.WorkManagement.WorkQuestsManagement
 {
     /// <summary>
-    /// Follows which room of the house the player view is in.
+    /// The player view's room part: it is initialized and updated with the view and holds nothing.
     /// </summary>
     public class PlayerRoomController
     {
