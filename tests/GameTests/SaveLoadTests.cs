@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -91,6 +92,21 @@ namespace GameTests
 
             Restart();
             Assert.Equal(940, HardCurrency.Instance.Amount);
+        }
+
+        [Fact]
+        public void StartReadJob_AnswersEachReadInTurn_AndAFileOfAnotherKeyAsNoSave()
+        {
+            Boot();
+            FileReadWriteSaveHelper.Instance.WriteSync("work_a", "{\"a\":1}", Pass);
+            FileReadWriteSaveHelper.Instance.WriteSync("work_b", "{\"b\":2}", "another key");
+            var answers = new List<string>();
+
+            FileReadWriteSaveHelper.Instance.StartReadJob("work_a", Pass, answers.Add);
+            FileReadWriteSaveHelper.Instance.StartReadJob("work_b", Pass, answers.Add);
+            WaitFor(() => answers.Count == 2);
+
+            Assert.Equal(new[] { "{\"a\":1}", "" }, answers);
         }
 
         [Fact]

@@ -38,6 +38,11 @@ namespace GameTests
             Assert.Equal(1f, Display.GetUiPixelSizeAdjustement());
             Display.UpdateUiPixelSizeAdjustement(540);
             Assert.Equal(2f, Display.GetUiPixelSizeAdjustement());
+
+            DisplayManager first = Display;
+            new GameObject("SecondDisplay").AddComponent<DisplayManager>().Initialize();
+            Assert.Same(first, Display);
+            Assert.Same(screen, Display.GetCurrentScreenView());
         }
 
         [Fact]

@@ -39,6 +39,7 @@ namespace CoreScripts.DisplayManagement
             {
                 Debug.LogError("Attempt of creating second Display Manager");
                 Destroy(gameObject);
+                return;
             }
 
             Instance = this;

@@ -10,7 +10,7 @@ namespace CoreScripts.DataManagement.SaveLoadManagement
     /// <summary>
     /// Singleton that stores each save module as one AES-encrypted file named
     /// "&lt;moduleName&gt;.kgs" in the save folder. Writes are serialised per module, and reads are
-    /// decrypted on a single shared worker.
+    /// decrypted on a single shared worker, one at a time in the order they were requested.
     /// </summary>
     public class FileReadWriteSaveHelper
     {
@@ -138,6 +138,7 @@ namespace CoreScripts.DataManagement.SaveLoadManagement
         /// </summary>
         private static string _pathToFileFolder;
         private readonly BackgroundWorker _decryptBackgroundWorker;
+        private readonly Queue<ReadData> _queueToRead = new Queue<ReadData>();
         private readonly Dictionary<string, SaveModule> _saveModules = new Dictionary<string, SaveModule>();
 
         /// <summary>
@@ -186,7 +187,8 @@ namespace CoreScripts.DataManagement.SaveLoadManagement
         
         /// <summary>
         /// The file is read on the calling thread and only decryption runs in the background. With
-        /// no file, the callback gets an empty string immediately, before this method returns.
+        /// no file, the callback gets an empty string immediately, before this method returns. A read
+        /// requested while another is decrypting waits for it.
         /// </summary>
         public void StartReadJob(string moduleName, string filePass, Action<string> readCallback)
         {
@@ -194,7 +196,14 @@ namespace CoreScripts.DataManagement.SaveLoadManagement
             if (File.Exists(pathToModule))
             {
                 ReadData data = new ReadData(filePass, ReadFromFile(pathToModule), readCallback);
-                _decryptBackgroundWorker.RunWorkerAsync(data);
+                if (_decryptBackgroundWorker.IsBusy)
+                {
+                    _queueToRead.Enqueue(data);
+                }
+                else
+                {
+                    _decryptBackgroundWorker.RunWorkerAsync(data);
+                }
             }
             else
             {
@@ -261,7 +270,17 @@ namespace CoreScripts.DataManagement.SaveLoadManagement
         private void BackgroundDecryptWork(object sender, DoWorkEventArgs e)
         {
             ReadData data = (ReadData) e.Argument;
-            data.ReadDataRaw = AES.Decrypt(data.ReadDataRaw, data.FilePass);
+            try
+            {
+                data.ReadDataRaw = AES.Decrypt(data.ReadDataRaw, data.FilePass);
+            }
+            catch (Exception exception)
+            {
+                // A wrong key or a corrupt file is logged and read as no save, so the callback
+                // still gets its answer.
+                Debug.LogError(exception.ToString());
+                data.ReadDataRaw = string.Empty;
+            }
             e.Result = data;
         }
         
@@ -283,8 +302,17 @@ namespace CoreScripts.DataManagement.SaveLoadManagement
             }
         }
         
+        /// <summary>
+        /// The next waiting read starts before this callback runs, so a read the callback asks for
+        /// waits behind it.
+        /// </summary>
         private void DecryptCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (_queueToRead.Count > 0)
+            {
+                _decryptBackgroundWorker.RunWorkerAsync(_queueToRead.Dequeue());
+            }
+
             if (e.Error == null && !e.Cancelled)
             {
                 ReadData data = (ReadData) e.Result;
