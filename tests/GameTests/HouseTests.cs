@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using CoreScripts.DataManagement.GameUtilitiesManagement.EventSystems.EventBusController;
 using GameLogicScripts.GameDataManagement.EventBusMessages;
 using GameLogicScripts.GameDataManagement.TemplateSystem.Items.ItemBaseManagement;
@@ -175,13 +176,11 @@ namespace GameTests
             InteractiveSurface ceiling = Part<CeilingController>("LivingRoom/Ceiling").InteractiveSurface;
 
             Assert.Equal(16 | 64 | 256 | 512, north.InteractiveType);
-            north.CurrentInteractionType = InteractionTypes.Putty;
-            Assert.Equal("ui-hint_to_putty", north.GetHint(0));
+            Assert.Equal("ui-hint_to_putty", north.GetHint(InteractionTypes.Putty));
             Assert.Equal(16 | 256 | 512, floor.InteractiveType);
+            Assert.Equal("", floor.GetHint(InteractionTypes.Putty));
             floor.CurrentInteractionType = InteractionTypes.Putty;
-            Assert.Equal("", floor.GetHint(0));
-            floor.CurrentInteractionType = InteractionTypes.StickWallpaper;
-            Assert.Equal("ui-hint_to_stick_wallpaper", floor.GetHint(0));
+            Assert.Equal("ui-hint_to_stick_wallpaper", floor.GetHint(InteractionTypes.StickWallpaper));
             ceiling.SetState(Item("brick_wall"));
             Assert.Equal((64, "ui-hint_to_putty"), (ceiling.InteractiveType, ceiling.GetHint(0)));
 
@@ -214,7 +213,8 @@ namespace GameTests
         public void TileGrid_CoversTheSurface_BusyWhereSomethingStands_AndItsAreaIsTheValidTiles()
         {
             BootIntoHouse();
-            TileGrid floor = Part<TileSurfaceBaker>("LivingRoom/Floor").BakeTiles();
+            TileSurfaceBaker floorBaker = Part<TileSurfaceBaker>("LivingRoom/Floor");
+            TileGrid floor = floorBaker.BakeTiles();
 
             Assert.Equal((12, 12, 144), (floor.XSize, floor.ZSize, floor.Tiles.Count));
             Assert.All(floor.Tiles, tile => Assert.True(tile.Valid && tile.Center.y == 0 && Mathf.Abs(tile.Center.x) < 3 && Mathf.Abs(tile.Center.z) < 3));
@@ -228,6 +228,15 @@ namespace GameTests
 
             TileGrid wall = Part<TileSurfaceBaker>("LivingRoom/NorthWall").BakeTiles();
             Assert.Equal((12, 6, 18f), (wall.XSize, wall.ZSize, wall.GetSurfaceArea()));
+
+            Assert.False(floorBaker.BakeTilesWithBottomOffset(1.5f, 0.5f).GetTile(6, 8).Busy);
+            Assert.True(floorBaker.BakeTiles().GetTile(6, 8).Busy);
+
+            // A baker the engine loaded unbaked bakes its grid afresh.
+            typeof(TileSurfaceBaker).GetField("_serializableNode", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(floorBaker, new TileGrid.TileGridSerializableNode());
+            floorBaker.OnAfterDeserialize();
+            Assert.Equal(36f, floorBaker.BakeTiles().GetSurfaceArea());
         }
 
         [Fact]

@@ -93,7 +93,10 @@ namespace GameTests
             PlaceItem<WallFurnitureItemTemplateController>("wall_clock", ClockSpot);
             PlaceItem<CeilingItemTemplateController>("ceiling_lamp", LampSpot);
             PlaceItem<SurfacePlacingItemTemplateController>("flower_pot", PotSpot);
-            PlaceItem<InteriorPlacerItemTemplateController>("bathtub", BathtubSpot);
+            Select("bathtub");
+            Aim(BathtubSpot.Eye, BathtubSpot.Target);
+            Player.PlayerControls.StartUse();
+            Press();
             PlaceItem<BackyardItemTemplateController>("garden_bench", BenchSpot);
 
             Assert.Equal(money - 80 - 25 - 35 - 15 - 120 - 70, HardCurrency.Instance.Amount);
@@ -144,6 +147,18 @@ namespace GameTests
             Assert.Equal(10, HardCurrency.Instance.Amount);
             Assert.Single(Object.FindObjectsOfType<FurnitureItemPlacedController>());
             Assert.Empty(_events.Messages);
+
+            Select("ceiling_lamp");
+            Aim(LampSpot.Eye, LampSpot.Target);
+            Assert.NotEqual(Color.red, Tint<CeilingItemTemplateController>());
+            Transform lamp = Object.FindObjectOfType<CeilingItemTemplateController>().transform;
+            Vector3 free = lamp.position;
+            Player.PlayerCameraFxController.PlayerCamera.transform.forward = new Vector3(-2f, 3f, 2.9f) - LampSpot.Eye;
+            for (int frame = 0; frame < 10 && lamp.position == free; frame++)
+            {
+                Engine.Step();
+            }
+            Assert.Equal(Color.red, Tint<CeilingItemTemplateController>());
         }
 
         [Fact]
@@ -161,6 +176,15 @@ namespace GameTests
 
             Press();
             Assert.Equal(60f, Placed<FurnitureItemPlacedController>("table").transform.eulerAngles.y, 3);
+
+            Select("wall_clock");
+            Aim(new Vector3(2f, 1.5f, 0f), new Vector3(3.1f, 1.5f, 0f));
+            Player.PlayerControls.RotateTemplateByAngle(30f);
+            Engine.Run(0.2f);
+            Press();
+            Transform clock = Placed<WallFurnitureItemPlacedController>("wall_clock").transform;
+            Assert.Equal(-1f, clock.forward.x, 3);
+            Assert.Equal(0.5f, clock.right.y, 3);
         }
 
         [Fact]
@@ -190,6 +214,13 @@ namespace GameTests
             Assert.True(manager.IsDirty());
             JSONObject saved = new JSONObject(manager.GetSaveData())["furniture_item_save_models"][0];
             Assert.Equal(sofa.transform.position, saved.GetVector3Field("position"));
+
+            PlaceItem<WallFurnitureItemTemplateController>("wall_clock", ClockSpot);
+            Select("empty_hands");
+            Hold(1.5f);
+            Aim(new Vector3(10f, 1.5f, -0.5f), new Vector3(10f, 1.5f, 1f));
+            Press();
+            Assert.Equal("bathroom", Placed<WallFurnitureItemPlacedController>("wall_clock").ParentRoomController.UniqueId);
         }
 
         [Fact]

@@ -30,10 +30,15 @@ namespace GameLogicScripts.GameVisualManagement.Effects
 
         public void EnableEffect(float effectValue, float adjustTime)
         {
-            // Stopping the opposite fade keeps two coroutines from writing the value at once.
+            // Stopping the running fades keeps two coroutines from writing the value at once.
             if (_disableCoroutine != null)
             {
                 StopCoroutine(_disableCoroutine);
+            }
+
+            if (_enableCoroutine != null)
+            {
+                StopCoroutine(_enableCoroutine);
             }
             
             _enableCoroutine = StartCoroutine(EnableEffectCoroutine(effectValue, adjustTime));
@@ -44,6 +49,11 @@ namespace GameLogicScripts.GameVisualManagement.Effects
             if (_enableCoroutine != null)
             {
                 StopCoroutine(_enableCoroutine);
+            }
+
+            if (_disableCoroutine != null)
+            {
+                StopCoroutine(_disableCoroutine);
             }
             
             _disableCoroutine = StartCoroutine(DisableEffectCoroutine(adjustTime));

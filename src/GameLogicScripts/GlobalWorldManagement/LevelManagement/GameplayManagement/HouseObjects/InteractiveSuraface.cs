@@ -117,13 +117,13 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
                 case SurfaceState.Brick:
                     return "ui-hint_to_putty";
                 case SurfaceState.WithHoles:
-                    if (BitmaskHelper.IsSet(CurrentInteractionType, InteractionTypes.Paint))
+                    if (BitmaskHelper.IsSet(interactionType, InteractionTypes.Paint))
                         return "ui-hint_to_paint";
-                    else if (BitmaskHelper.IsSet(CurrentInteractionType, InteractionTypes.StickWallpaper))
+                    else if (BitmaskHelper.IsSet(interactionType, InteractionTypes.StickWallpaper))
                         return "ui-hint_to_stick_wallpaper";
-                    else if (BitmaskHelper.IsSet(CurrentInteractionType, InteractionTypes.Tiles))
+                    else if (BitmaskHelper.IsSet(interactionType, InteractionTypes.Tiles))
                         return "ui-hint_put_the_tiles";
-                    else if (BitmaskHelper.IsSet(CurrentInteractionType, InteractionTypes.Putty))
+                    else if (BitmaskHelper.IsSet(interactionType, InteractionTypes.Putty))
                         return "ui-hint_to_putty";
                     else
                         return string.Empty;
@@ -133,11 +133,11 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
                 case SurfaceState.Tile:
                 case SurfaceState.Laminat:
                 case SurfaceState.Carpet:
-                    if (BitmaskHelper.IsSet(CurrentInteractionType, InteractionTypes.Paint))
+                    if (BitmaskHelper.IsSet(interactionType, InteractionTypes.Paint))
                         return "ui-hint_to_paint";
-                    else if (BitmaskHelper.IsSet(CurrentInteractionType, InteractionTypes.StickWallpaper))
+                    else if (BitmaskHelper.IsSet(interactionType, InteractionTypes.StickWallpaper))
                         return "ui-hint_to_stick_wallpaper";
-                    else if (BitmaskHelper.IsSet(CurrentInteractionType, InteractionTypes.Tiles))
+                    else if (BitmaskHelper.IsSet(interactionType, InteractionTypes.Tiles))
                         return "ui-hint_put_the_tiles";
                     else
                         return string.Empty;
@@ -285,7 +285,13 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
         public void SetWallHoles(List<BrickHoleInteractive> newHoles)
         {
             // The list is kept by reference and cleared later in ClearHoles, so the caller's list
-            // is emptied too. An empty list leaves the state unchanged.
+            // is emptied too. An empty list leaves the state unchanged. A surface already holed
+            // keeps its state and the finish under it, and takes the new holes as well.
+            if (CurrentSurfaceState == SurfaceState.WithHoles)
+            {
+                _holes.AddRange(newHoles);
+                return;
+            }
             _holes = newHoles;
 
             if (_holes.Count > 0)

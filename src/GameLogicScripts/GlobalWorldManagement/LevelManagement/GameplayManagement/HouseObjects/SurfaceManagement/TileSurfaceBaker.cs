@@ -56,9 +56,6 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
 
         public TileGrid BakeTiles(int raycastLayers = Physics.DefaultRaycastLayers)
         {
-            // Resets the bottom offset so a previous BakeTilesWithBottomOffset call does not leak
-            // into this bake.
-            _bottomOffset = 0;
             if (_grid == null)
             {
                 Debug.LogError("Not prebaked grid found on " + name);
@@ -70,6 +67,9 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             // Busy flags are recomputed on every bake, because the serialized grid only stores
             // centers and validity.
             UpdateBusyData(raycastLayers);
+            // Resets the bottom offset after the bake, so a BakeTilesWithBottomOffset call does
+            // not leak into the next bake.
+            _bottomOffset = 0;
             return _grid;
         }
 
@@ -175,12 +175,12 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             Vector3 xAxis = GetXAxis();
             Vector3 zAxis = GetZAxis();
 
-            Vector3 start = actual.center;
             // Extends the bounds backwards by the offset along the ray so the rays start in front
             // of the surface; the center moves by half the offset and the size grows by the full
             // offset.
             actual.center -= raycastDirection * (_offset / 2);
             actual.size += GameHelper.AbsVector(raycastDirection * _offset);
+            Vector3 start = actual.center;
 
             // One more lattice point than whole steps fits, so the points span both edges; for
             // example a width of 1.0 with step 0.25 gives 5 points and 4 tiles.
@@ -416,7 +416,8 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
 
         public void OnAfterDeserialize()
         {
-            if (_serializableNode != null)
+            // A node that was never baked comes back empty, with no step, and gives no grid.
+            if (_serializableNode != null && _serializableNode.Step > 0)
             {
                 List<Tile> tiles = new List<Tile>();
                 if (_serializableNode.TileNodes != null)

@@ -312,7 +312,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             if (Mathf.Abs(Vector3.Angle(Vector3.up, hitNormal)) < 5f)
             {
                 CachedTransform.up = hitNormal;
-                CachedTransform.Rotate(hitNormal, _angle);
+                CachedTransform.Rotate(Vector3.up, _angle);
                 return true;
             }
 

@@ -44,7 +44,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
 
         public ItemBase MainItem { get; private set; }
 
-        public RoomController ParentRoomController { get; private set; }
+        public RoomController ParentRoomController { get; set; }
 
         /// <summary>
         /// Transform and materials are set up in InitializeMainData, so the caller must set the

@@ -112,7 +112,8 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
                     if (_currentCeilingController != null)
                     {
                         // Unlike the backyard version, there is no surface-angle check.
-                        // Orientation comes only from SetAngle.
+                        // Orientation comes only from SetAngle. The box is tested at the new spot.
+                        CachedTransform.position = hitPoint;
                         canPlace = CheckByBounds();
                     }
                     else
@@ -152,6 +153,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             // Moving an existing item costs nothing and shows no price hint.
             if (_ceilingItemPlacedController != null)
             {
+                _ceilingItemPlacedController.ParentRoomController = _currentCeilingController.ParentRoom;
                 _ceilingItemPlacedController.PlaceAt(CachedTransform.position, CachedTransform.eulerAngles);
                 EventBus.Instance.Publish(Topic.InventoryEvents, new BaseEventBusMessage(Topic.InventoryEvents, "SelectEmptyHands"));
                 return;

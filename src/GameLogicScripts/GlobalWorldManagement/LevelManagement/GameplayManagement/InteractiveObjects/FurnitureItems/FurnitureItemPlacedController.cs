@@ -32,7 +32,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
         private const float MoveInteractTime = 1f;
         
         public ItemBase MainItem { get; private set; }
-        public RoomController ParentRoomController { get; private set; }
+        public RoomController ParentRoomController { get; set; }
 
         public MaterialLink[] MaterialsToColor;
         

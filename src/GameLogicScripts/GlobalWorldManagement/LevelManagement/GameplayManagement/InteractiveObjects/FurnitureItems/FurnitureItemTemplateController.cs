@@ -157,6 +157,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             // hands.
             if (_furnitureItemPlacedController != null)
             {
+                _furnitureItemPlacedController.ParentRoomController = _currentFloorController.ParentRoom;
                 _furnitureItemPlacedController.PlaceAt(CachedTransform.position, CachedTransform.eulerAngles);
                 
                 EventBus.Instance.Publish(Topic.InventoryEvents, 

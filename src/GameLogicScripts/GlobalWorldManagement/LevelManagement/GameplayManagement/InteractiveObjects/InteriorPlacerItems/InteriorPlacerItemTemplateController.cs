@@ -103,8 +103,9 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
 
         public void PlaceInteriorItem()
         {
-            // Nothing can be placed unless the latest raycast landed on a matching placer.
-            if (_currentPlacer == null) return;
+            // Nothing can be placed unless the latest raycast landed on a matching placer that is
+            // still free.
+            if (_currentPlacer == null || !_currentPlacer.IsFree()) return;
 
             if (_workMode)
             {

@@ -19,7 +19,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
         public MaterialLink[] MaterialsToColor;
         
         public ItemBase MainItem { get; private set; }
-        public RoomController ParentRoomController { get; private set; }
+        public RoomController ParentRoomController { get; set; }
         protected bool IsMovingNow;
 
         private Transform _cachedTransform;

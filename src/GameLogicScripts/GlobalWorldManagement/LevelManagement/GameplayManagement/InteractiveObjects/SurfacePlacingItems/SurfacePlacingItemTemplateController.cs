@@ -162,6 +162,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             
             if (_surfacePlacingItemPlaced != null)
             {
+                _surfacePlacingItemPlaced.ParentRoomController = _currentParentRoom;
                 _surfacePlacingItemPlaced.PlaceAt(CachedTransform.position, CachedTransform.eulerAngles);
                 EventBus.Instance.Publish(Topic.InventoryEvents,
                     new BaseEventBusMessage(Topic.InventoryEvents, "SelectEmptyHands"));

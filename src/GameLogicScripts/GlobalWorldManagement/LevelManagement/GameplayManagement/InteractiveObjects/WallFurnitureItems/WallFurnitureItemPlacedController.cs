@@ -36,7 +36,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
         }
 
         public ItemBase MainItem { get; private set; }
-        public RoomController ParentRoomController { get; private set; }
+        public RoomController ParentRoomController { get; set; }
 
         public int Price
         {

@@ -112,7 +112,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
                         CachedTransform.up = Vector3.up;
                     }
 
-                    CachedTransform.Rotate(CachedTransform.forward, _angle);
+                    CachedTransform.Rotate(Vector3.forward, _angle);
                     _currentWallController = hit.collider.gameObject.GetComponent<WallController>();
                     bool canPlace = hit.collider != null && _currentWallController != null && CheckByBounds();
                     // Colour and hint are refreshed only when validity changes, not on every cast.
@@ -150,6 +150,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
 
             if (_wallFurnitureItemPlacedController != null)
             {
+                _wallFurnitureItemPlacedController.ParentRoomController = _currentWallController.ParentRoom;
                 _wallFurnitureItemPlacedController.PlaceAt(CachedTransform.position, CachedTransform.eulerAngles);
                 EventBus.Instance.Publish(Topic.InventoryEvents, new BaseEventBusMessage(
                     Topic.InventoryEvents, "SelectEmptyHands"));

@@ -17,6 +17,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
         public Bounds Bounds;
 
         private float _timer;
+        private float _toolCoefficient = 1f;
         private GarbageSaveModel _saveModel;
         private string _roomId;
 
@@ -68,6 +69,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
         public void StartInteract(float coefficient = 1f, int interactionType = 0, ItemBase data = null)
         {
             _timer = InteractTime * coefficient;
+            _toolCoefficient = coefficient;
         }
 
         public void FinishInteract()
@@ -101,9 +103,9 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
             {
                 _timer = 0f;
             }
-            // Progress from 0 to 1. With coefficient 2 the timer starts at 3, so after 1.5 s
-            // progress is 1 - 1.5/1.5 = 0, and it reaches 1 only at 3 s.
-            return 1f - (_timer / InteractTime);
+            // Progress from 0 to 1 of the scaled time. With coefficient 2 the timer starts at 3, so
+            // after 1.5 s progress is 1 - 1.5/3 = 0.5, and it reaches 1 at 3 s.
+            return 1f - (_timer / (InteractTime * _toolCoefficient));
         }
     }
 }

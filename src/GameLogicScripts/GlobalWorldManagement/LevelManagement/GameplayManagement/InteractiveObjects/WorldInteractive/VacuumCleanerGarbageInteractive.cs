@@ -58,7 +58,8 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
 
         public void StartInteract(float coefficient = 1f, int interactionType = 0, ItemBase data = null)
         {
-            _timer = InteractTime * coefficient;
+            _timer = InteractTime;
+            _toolCoefficient = coefficient;
         }
 
         public void FinishInteract()
@@ -75,12 +76,13 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
 
         public float Interact(float deltaTime)
         {
-            _timer -= deltaTime;
+            // The tool coefficient speeds up the countdown.
+            _timer -= deltaTime * _toolCoefficient;
             if (_timer <= 0f)
             {
                 _timer = 0f;
             }
-            // Progress in 0..1, measured against the unscaled InteractTime.
+            // Progress in 0..1, measured against InteractTime.
             return 1f - (_timer / InteractTime);
         }
     }

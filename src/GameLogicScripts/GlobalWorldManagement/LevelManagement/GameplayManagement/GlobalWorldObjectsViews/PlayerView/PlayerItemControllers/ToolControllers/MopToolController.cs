@@ -67,16 +67,20 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
         }
 
         /// <summary>
-        /// Swapping targets always cancels the old interaction first; the broom sound plays only
-        /// while a target is held in interact state, and the hint follows the target.
+        /// Swapping targets always stops the broom and cancels the old interaction first, unless
+        /// that object is destroyed; the broom sound plays only while a target is held in interact
+        /// state, and the hint follows the target.
         /// </summary>
         private void SetInteractiveObject(GameObject go, IBaseWorldInteractiveObject interactiveObject)
         {
-            if (_lineOfSightWorldInteractiveObject != null && !_lineOfSightWorldInteractiveObject.Equals(null))
+            if (_lineOfSightWorldInteractiveObject != null)
             {
                 SoundManager.Instance.StopGameFx("broom");
                 _isSoundPlaying = false;
-                _lineOfSightWorldInteractiveObject.CancelInteract();
+                if (!_lineOfSightWorldInteractiveObject.Equals(null))
+                {
+                    _lineOfSightWorldInteractiveObject.CancelInteract();
+                }
             }
 
             _lineOfSightGameObject = go;

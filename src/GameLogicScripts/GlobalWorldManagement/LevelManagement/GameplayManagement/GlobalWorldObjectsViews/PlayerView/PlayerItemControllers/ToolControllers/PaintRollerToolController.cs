@@ -164,8 +164,10 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
                     return;
                 }
 
-                // Stored before evaluation, so a rejected object stays the current one and is not
-                // re-checked until the aim moves off it.
+                // The old interaction is cancelled first. The new object is stored before
+                // evaluation, so a rejected object stays the current one and is not re-checked
+                // until the aim moves off it.
+                SetInteractiveObject(null, null);
                 _lineOfSightGameObject = hit.collider.gameObject;
                 
                 IBaseWorldInteractiveObject interactiveObject = hit.collider.GetComponent<IBaseWorldInteractiveObject>();

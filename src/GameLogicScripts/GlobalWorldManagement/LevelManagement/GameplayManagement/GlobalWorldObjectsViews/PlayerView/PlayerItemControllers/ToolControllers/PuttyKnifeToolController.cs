@@ -121,6 +121,9 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
                     return;
                 }
 
+                // A new target ends the old interaction and its sound, under the old sound name,
+                // before it is looked at.
+                SetInteractiveObject(null, null);
                 _lineOfSightGameObject = hit.collider.gameObject;
 
                 IBaseWorldInteractiveObject interactiveObject = hit.collider.GetComponent<IBaseWorldInteractiveObject>();
@@ -134,8 +137,7 @@ namespace GameLogicScripts.GlobalWorldManagement.LevelManagement.GameplayManagem
                         if (BitmaskHelper.IsSet(interactiveType, (int)InteractiveTools.PuttyKnifeApply))
                         {
                             // The sound name is set before SetInteractiveObject so the new
-                            // target's loop uses it; the cancel inside still stops under this new
-                            // name.
+                            // target's loop uses it; the old target was already stopped.
                             _currentSoundName = "plastering";
                             CanGetPuttyFromBucket = false;
                             var interactiveSurface = _lineOfSightGameObject.GetComponent<InteractiveSurface>();
