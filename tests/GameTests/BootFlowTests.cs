@@ -65,9 +65,12 @@ namespace GameTests
                 "home_ceiling_items_manager", "home_interior_placer_items_manager",
                 "home_surface_placing_items_manager", "home_grass_manager", "home_outside_space_manager"
             };
+            // The new game's own first autosave may write a listed module again, so each holds
+            // either nothing or a save that is not this one.
+            const string oldSave = "{\"from\":\"the last game\"}";
             foreach (string module in cleared.Append("common_component_unlisted"))
             {
-                FileReadWriteSaveHelper.Instance.WriteSync(module, "{}", "SAVE_FILE_PASSWORD_PLACEHOLDER");
+                FileReadWriteSaveHelper.Instance.WriteSync(module, oldSave, "SAVE_FILE_PASSWORD_PLACEHOLDER");
             }
             FileReadWriteSaveHelper.Instance.WriteSync("hard_currency", "{\"amount\":300}", "SAVE_FILE_PASSWORD_PLACEHOLDER");
             PlayerPrefs.SetInt("TutorialWindowShow", 1);
@@ -78,8 +81,8 @@ namespace GameTests
             UIEventListener.Get(newGameButton).onClick(newGameButton);
             Engine.Run(1f);
 
-            Assert.DoesNotContain(cleared, module => FileReadWriteSaveHelper.Instance.ReadSync(module, "SAVE_FILE_PASSWORD_PLACEHOLDER") != "");
-            Assert.Equal("{}", FileReadWriteSaveHelper.Instance.ReadSync("common_component_unlisted", "SAVE_FILE_PASSWORD_PLACEHOLDER"));
+            Assert.DoesNotContain(cleared, module => FileReadWriteSaveHelper.Instance.ReadSync(module, "SAVE_FILE_PASSWORD_PLACEHOLDER") == oldSave);
+            Assert.Equal(oldSave, FileReadWriteSaveHelper.Instance.ReadSync("common_component_unlisted", "SAVE_FILE_PASSWORD_PLACEHOLDER"));
             Assert.False(HardCurrency.Instance.PayPrice(301));
             Assert.True(LevelManager.Instance.IsOnLocation());
             Assert.Equal(new[] { "TutorialDialogView" }, DialogNames());
